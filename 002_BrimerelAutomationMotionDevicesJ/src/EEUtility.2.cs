@@ -130,9 +130,10 @@ namespace Brimerel.Automation.Motion.Devices.JalleVik
             {
                 byte[] data;
                 // The last read is shorter when the size is not a multiple of 32. For example,
-                // 1000 bytes gives 31 reads of 32 and one of 8.
-                module.EERead((ushort)Math.Min(32, localEEPROMSize - j), out data);
-                data.CopyTo(image, j);
+                // 1000 bytes gives 31 reads of 32 and one of 8; EERead always hands back 32 bytes.
+                int count = Math.Min(32, localEEPROMSize - j);
+                module.EERead((ushort)count, out data);
+                Array.Copy(data, 0, image, j, count);
             }
 
             return image;
