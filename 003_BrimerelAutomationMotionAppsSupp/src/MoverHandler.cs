@@ -260,18 +260,18 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
         #region Utility Methods
 
         /// <summary>
-        /// Polls every ShortDelay ms until the command reaches Success or Failed. There is no
-        /// timeout, so a command stuck in any other state blocks the caller forever. On Failed it
+        /// Polls every ShortDelay ms until the command reaches Success or Error. There is no
+        /// timeout, so a command stuck in any other state blocks the caller forever. On Error it
         /// rethrows the mover's recorded exception. If none is recorded it returns as though the
         /// command had succeeded.
         /// </summary>
         static private void Finish(ISmartMover theMover, QueuedCommand command)
         {
-            while (command.State != CommandState.Success && command.State != CommandState.Failed)
+            while (command.State != CommandState.Success && command.State != CommandState.Error)
             {
                 System.Threading.Thread.Sleep(ShortDelay);
             }
-            if (command.State == CommandState.Failed)
+            if (command.State == CommandState.Error)
             {
                 MoverErrorState errorState = theMover.GetErrorState();
                 if (errorState.ErrorException != null)
@@ -287,9 +287,9 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
         }
 
         /// <summary>
-        /// Polls the mover until it is Ready or in Error with an exception attached. With
-        /// waitForPower false, it also stops once the mover is Disabled. With waitForPower true, it
-        /// keeps waiting through Disabled, for example until power is restored. It sleeps before
+        /// Polls the mover until it is Ready or in Fault with an exception attached. With
+        /// waitForPower false, it also stops once the mover is Off. With waitForPower true, it
+        /// keeps waiting through Off, for example until power is restored. It sleeps before
         /// the first check, so it always waits at least ShortDelay ms.
         /// </summary>
         static private void Finish(ISmartMover theMover, bool throwExceptions, bool waitForPower)
@@ -300,14 +300,14 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
                 System.Threading.Thread.Sleep(ShortDelay);
                 moverState = theMover.GetMoverState();
                 MoverErrorState errorState = theMover.GetErrorState();
-                if (moverState.StateSummary == MoverStateSummary.Ready || (moverState.StateSummary == MoverStateSummary.Error && errorState.ErrorException != null))
+                if (moverState.StateSummary == MoverStateSummary.Ready || (moverState.StateSummary == MoverStateSummary.Fault && errorState.ErrorException != null))
                 {
                     break;
                 }
-            } while (waitForPower || moverState.StateSummary != MoverStateSummary.Disabled);
-            // Throws only if the final summary is Error. A Disabled exit returns quietly even when
+            } while (waitForPower || moverState.StateSummary != MoverStateSummary.Off);
+            // Throws only if the final summary is Fault. An Off exit returns quietly even when
             // throwExceptions is true.
-            if (throwExceptions && moverState.StateSummary == MoverStateSummary.Error)
+            if (throwExceptions && moverState.StateSummary == MoverStateSummary.Fault)
             {
                 throw theMover.GetErrorState().ErrorException;
             }
@@ -327,8 +327,8 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
 
         /// <summary>
         /// Makes up to 10 passes. Each pass either clears one pending error or, when none are
-        /// pending but the summary still reads Error, waits ShortDelay ms for the state to catch
-        /// up. It returns as soon as there are no pending errors and the summary is not Error. If
+        /// pending but the summary still reads Fault, waits ShortDelay ms for the state to catch
+        /// up. It returns as soon as there are no pending errors and the summary is not Fault. If
         /// the 10 passes run out it only logs, without throwing, so callers must check the state
         /// themselves.
         /// </summary>
@@ -339,7 +339,7 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
                 MoverErrorState errorState = theMover.GetErrorState();
                 if (errorState.ErrorsInProgress == 0)
                 {
-                    if (theMover.GetMoverState().StateSummary == MoverStateSummary.Error)
+                    if (theMover.GetMoverState().StateSummary == MoverStateSummary.Fault)
                     {
                         System.Threading.Thread.Sleep(ShortDelay);
                     }
@@ -379,7 +379,7 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
                 {
                     return;
                 }
-                else if (moverState.StateSummary == MoverStateSummary.Disabled)
+                else if (moverState.StateSummary == MoverStateSummary.Off)
                 {
                     RecoveryAction recoveryAction = RecoveryActionDialog.ShowDialog(
                         "Power is off",
@@ -459,11 +459,11 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
                     }
                     else
                     {
-                        // A recovered command is reset to Queued before resuming, so Finish waits
-                        // for this new attempt instead of returning at once on the Failed state
+                        // A recovered command is reset to Pending before resuming, so Finish waits
+                        // for this new attempt instead of returning at once on the Error state
                         // left from the last try.
-                        command.State = CommandState.Queued;
-                        Mover.Recover(RecoveryMethod.Recover);
+                        command.State = CommandState.Pending;
+                        Mover.Recover(RecoveryMethod.Retry);
                         // Cleared before Finish so that a failure during recovery opens the dialog
                         // again and the next pass starts with a normal enqueue unless the operator
                         // picks Recover again.
@@ -553,7 +553,7 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
                 if (recoveryAction == RecoveryAction.RetryFromStart)
                 {
                     Log("User chose to retry from start.");
-                    Mover.Recover(RecoveryMethod.RetryFromStart);
+                    Mover.Recover(RecoveryMethod.Cancel);
                     // Waits for the mover to settle after the retry-from-start request before the
                     // command is regenerated.
                     Finish(Mover);
@@ -563,7 +563,7 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
                 else if (recoveryAction == RecoveryAction.DirectMoveToSafeThenRetryFromStart)
                 {
                     Log("User chose to execute MoveSafe(STDloc:safe), then retry from start.");
-                    Mover.Recover(RecoveryMethod.RetryFromStart);
+                    Mover.Recover(RecoveryMethod.Cancel);
                     Finish(Mover);
                     // The safe-move generator is created once and reused if the operator picks
                     // this option more than once. It runs through MoverExecute itself, so a
@@ -589,7 +589,7 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
                 else if (recoveryAction == RecoveryAction.DirectMoveToSafeThenRecover)
                 {
                     Log("User chose to execute MoveSafe(STDloc:safe), then recover automatically.");
-                    Mover.Recover(RecoveryMethod.RetryFromStart);
+                    Mover.Recover(RecoveryMethod.Cancel);
                     Finish(Mover);
                     if (recoverAutomaticallyGenerator == null)
                     {
@@ -607,7 +607,7 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
                 else if (recoveryAction == RecoveryAction.SkipOperation)
                 {
                     Log("User chose to skip the operation.");
-                    Mover.Recover(RecoveryMethod.RetryFromStart);
+                    Mover.Recover(RecoveryMethod.Cancel);
                     Finish(Mover);
                     // Skip leaves the loop as if the command had succeeded, so the caller cannot
                     // tell that the operation did not run.
@@ -621,7 +621,7 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
 
         /// <summary>
         /// Runs a command without asking the operator. Attempt 0 enqueues it. Attempts 1 and 2
-        /// resume it with RecoveryMethod.Recover. On the fourth pass (numRetries == 3) it gives up
+        /// resume it with RecoveryMethod.Retry. On the fourth pass (numRetries == 3) it gives up
         /// with UserAbortException. So a command gets at most three tries, and the generator is
         /// called only once.
         /// </summary>
@@ -653,10 +653,10 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
                     }
                     else if (numRetries < 3)
                     {
-                        // Reset to Queued so that Finish waits for the recovered run and does not
-                        // see the earlier Failed state.
-                        command.State = CommandState.Queued;
-                        Mover.Recover(RecoveryMethod.Recover);
+                        // Reset to Pending so that Finish waits for the recovered run and does not
+                        // see the earlier Error state.
+                        command.State = CommandState.Pending;
+                        Mover.Recover(RecoveryMethod.Retry);
                         Finish(Mover, command);
                     }
                     else
@@ -743,13 +743,13 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
 
             Log("Waiting for the mover to initialise...");
             OperationInProgress = "Initialising";
-            // The mover reports Shutdown until the factory-created instance has finished starting.
+            // The mover reports Initialising until the factory-created instance has finished starting.
             // There is no timeout here.
-            while (Mover.GetMoverState().StateSummary == MoverStateSummary.Shutdown)
+            while (Mover.GetMoverState().StateSummary == MoverStateSummary.Initialising)
             {
                 System.Threading.Thread.Sleep(ShortDelay);
             }
-            if (Mover.GetMoverState().StateSummary == MoverStateSummary.Error)
+            if (Mover.GetMoverState().StateSummary == MoverStateSummary.Fault)
             {
                 MoverErrorState errorState = Mover.GetErrorState();
                 if (errorState.ErrorException != null)
@@ -816,7 +816,7 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
                     // The error must be cleared before the retry-from-start request. The enclosing
                     // for loop then re-reads IsPowered and tries again.
                     ClearAllErrors(Mover);
-                    Mover.Recover(RecoveryMethod.RetryFromStart);
+                    Mover.Recover(RecoveryMethod.Cancel);
                     Finish(Mover);
                 }
                 catch (Exception exception)
@@ -840,7 +840,7 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
                         throw new UserAbortException("Aborted by user request.", exception);
                     }
                     ClearAllErrors(Mover);
-                    Mover.Recover(RecoveryMethod.RetryFromStart);
+                    Mover.Recover(RecoveryMethod.Cancel);
                     Finish(Mover);
                 }
             }
@@ -878,7 +878,7 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
                         throw new UserAbortException("Aborted by user request.");
                     }
                     RestoreToNormalOperation(Mover);
-                    Mover.Recover(RecoveryMethod.RetryFromStart);
+                    Mover.Recover(RecoveryMethod.Cancel);
                     Finish(Mover);
                 }
             }
@@ -1085,7 +1085,7 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
                 else
                 {
                     RestoreToNormalOperation(Mover);
-                    Mover.Recover(RecoveryMethod.RetryFromStart);
+                    Mover.Recover(RecoveryMethod.Cancel);
                     Finish(Mover);
 
                     // Put back the object if we have it.
@@ -1329,7 +1329,7 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
                         stateString = "Closed";
                     }
                     break;
-                case GripCommandState.Open:
+                case GripCommandState.Opened:
                     stateString = "Opened";
                     break;
                 case GripCommandState.AtDistance:

@@ -9,7 +9,7 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
 {
     /// <summary>
     /// Modal prompt that maps up to five labelled buttons to recovery actions. Slots whose action
-    /// is Unspecified are dropped, and the rest move up.
+    /// is NoOption are dropped, and the rest move up.
     /// </summary>
     public class RecoveryActionDialog : Form
     {
@@ -40,12 +40,12 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
         }
 
         /// <summary>
-        /// Slots are compacted, so with action1 Unspecified, option2 becomes the second button. A
+        /// Slots are compacted, so with action1 NoOption, option2 becomes the second button. A
         /// skipped slot below the default shifts the default down one, so 3 becomes 2.
         /// </summary>
         private void AddOptionAndAction(string option, RecoveryAction action, int n)
         { 
-            if (action != RecoveryAction.Unspecified)
+            if (action != RecoveryAction.NoOption)
             { 
                 options.Add(option);
                 actions.Add(action);
@@ -175,8 +175,8 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
         private void RecoveryActionDialog_FormClosing(Object sender, FormClosingEventArgs e)
         {
             // Blocks every close path, including the title-bar button, until a button has stored a
-            // choice. Stored actions are never Unspecified.
-            if (retVal == RecoveryAction.Unspecified)
+            // choice. Stored actions are never NoOption.
+            if (retVal == RecoveryAction.NoOption)
             {
                 e.Cancel = true;
             }
