@@ -63,7 +63,7 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
                 {
                     throw new ArgumentNullException("value");
                 }
-                SmartMoverList moverList = new SmartMoverList();
+                LocalSmartMoverList moverList = new LocalSmartMoverList();
                 moverList.Load();
                 MoverInfo = moverList.GetSmartMoverInfoByName(value);
                 if (MoverInfo == null)

@@ -6,27 +6,6 @@ using Brimerel.Automation.Motion.Framework.QueuedCommands;
 namespace Brimerel.Automation.Motion.Framework
 {
     /// <summary>
-    /// Response actions when an exception happened.
-    /// </summary>
-    public enum RecoveryMethod
-    {
-        /// <summary>
-        /// Abort to execute commands and clear the queue.
-        /// </summary>
-        Cancel,
-
-        /// <summary>
-        /// Try again executing the commands.
-        /// </summary>
-        Retry,
-
-        /// <summary>
-        /// Skip the exception and move to the next command.
-        /// </summary>
-        Skip
-    };
-
-    /// <summary>
     /// List of commands collected by the Mover or a Scheduler client to instruct
     /// the Axis Server to act accordingly and in-order.
     /// </summary>

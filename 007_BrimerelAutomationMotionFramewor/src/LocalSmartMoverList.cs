@@ -14,7 +14,7 @@ namespace Brimerel.Automation.Motion.Framework
     /// XML-serializing mechanism, and uses this collection to find the definition of a
     /// SmartMover by its name.
     /// </summary>
-    internal class LocalSmartMoverList
+    public class LocalSmartMoverList
     {
         /// <summary>
         /// Specific instance of ControlSystemInfo that contains this LocalSmartMoverList.

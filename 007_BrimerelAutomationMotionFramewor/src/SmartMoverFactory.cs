@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Threading;
 
 using Brimerel.Automation.Motion.Framework.MotionPlatforms;
-using Brimerel.Automation.Motion.Framework.Remoting;
 
 namespace Brimerel.Automation.Motion.Framework
 {

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.ComponentModel;
-using Brimerel.Automation.Motion.Framework.Xml;
 
 namespace Brimerel.Automation.Motion.Framework.Locations
 {

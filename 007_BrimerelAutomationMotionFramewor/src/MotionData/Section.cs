@@ -7,7 +7,6 @@ using System.Xml.XPath;
 namespace Brimerel.Automation.Motion.Framework.MotionData
 {
     using Brimerel.Automation.Motion.Framework.MotionPlanner;
-    using Brimerel.Automation.Motion.Framework.MotionStateMachine;
 
     /// <summary>
     /// Data of a section in the motion database.

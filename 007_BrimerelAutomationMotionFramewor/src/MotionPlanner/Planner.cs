@@ -129,7 +129,7 @@ namespace Brimerel.Automation.Motion.Framework.MotionPlanner
 		/// <returns>True if desired state is the same as the required one.</returns>
 		public static bool GripperStateMatches(RequiredGripCommandState required, GripCommandState value)
 		{
-			return (required == RequiredGripCommandState.None || (required == RequiredGripCommandState.Closed && value == GripCommandState.Closed) || (required == RequiredGripCommandState.Opened && value != GripCommandState.Closed));
+			return (required == RequiredGripCommandState.Any || (required == RequiredGripCommandState.Closed && value == GripCommandState.Closed) || (required == RequiredGripCommandState.Opened && value != GripCommandState.Closed));
 		}	
 
 		/// <summary>

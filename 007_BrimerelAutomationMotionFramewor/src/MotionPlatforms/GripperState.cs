@@ -72,7 +72,7 @@ namespace Brimerel.Automation.Motion.Framework.MotionPlatforms
         {
             // Closing on an object stops the jaws at or beyond the detection width, while closing
             // on nothing ends narrower. A null settings throws.
-            return (this.CommandState == GripCommandState.Close && this.Distance >= settings.ObjectDetectionWidth);
+            return (this.CommandState == GripCommandState.Closed && this.Distance >= settings.ObjectDetectionWidth);
         }
 
         /// <summary>

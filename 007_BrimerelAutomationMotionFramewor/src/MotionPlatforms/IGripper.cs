@@ -155,3 +155,13 @@ namespace Brimerel.Automation.Motion.Framework.MotionPlatforms
 	}
 
 }
+
+namespace Brimerel.Automation.Motion.Framework.MotionPlatforms
+{
+	/// <summary>
+	/// A platform gripper: its state and the operations permitted on it.
+	/// </summary>
+	public interface IGripper : IGripperState, IGripperOperations
+	{
+	}
+}

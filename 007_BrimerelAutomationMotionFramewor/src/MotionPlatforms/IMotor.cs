@@ -116,3 +116,13 @@ namespace Brimerel.Automation.Motion.Framework.MotionPlatforms
 		CanHome=4
 	}
 }
+
+namespace Brimerel.Automation.Motion.Framework.MotionPlatforms
+{
+	/// <summary>
+	/// A platform motor: its state and the operations permitted on it.
+	/// </summary>
+	public interface IMotor : IMotorState, IMotorOperations
+	{
+	}
+}

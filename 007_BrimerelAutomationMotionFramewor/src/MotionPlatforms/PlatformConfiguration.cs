@@ -760,7 +760,7 @@ namespace Brimerel.Automation.Motion.Framework.MotionPlatforms {
 		/// <remarks>	Note: basic MovenConfiguration objects will just clear the ValidConnectionStrings collection. </remarks>
 		/// <param name="moverList">current mover configuration information</param>
 		/// <param name="system">system hardware configuration</param>
-		public virtual void PopulateValidConnectionStrings(SmartMoverList moverList, ControlSystemInfo system) {
+		public virtual void PopulateValidConnectionStrings(LocalSmartMoverList moverList, ControlSystemInfo system) {
 			// The base only empties the list, and both arguments are unused here. Overrides that
 			// offer choices fill the list themselves.
 			this.ValidConnectionStrings.Clear();

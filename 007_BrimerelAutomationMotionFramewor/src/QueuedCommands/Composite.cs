@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Xml.Serialization;
 
-using Brimerel.Automation.Motion.Framework.Collections;
 using Brimerel.Automation.Motion.Framework.MotionData;
 using Brimerel.Automation.Motion.Framework.MotionPlatforms;
 
@@ -184,9 +183,8 @@ namespace Brimerel.Automation.Motion.Framework.QueuedCommands
                 throw new ArgumentNullException("e");
             }
 
-            // Intermediate members pass on only Error, Complete and Executing; other states are
-            // dropped.
-            if (e.State == CommandState.Error || e.State == CommandState.Complete || e.State == CommandState.Executing)
+            // Intermediate members pass on only Error and Executing; other states are dropped.
+            if (e.State == CommandState.Error || e.State == CommandState.Executing)
             {
                 OnStateChanged(e.State);
             }

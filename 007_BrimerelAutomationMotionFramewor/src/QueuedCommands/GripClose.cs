@@ -1,6 +1,5 @@
 using System;
 
-using Brimerel.Automation.Motion.Framework.Collections;
 using Brimerel.Automation.Motion.Framework.MotionData;
 using Brimerel.Automation.Motion.Framework.MotionPlatforms;
 

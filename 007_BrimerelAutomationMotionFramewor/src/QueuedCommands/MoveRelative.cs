@@ -100,7 +100,7 @@ namespace Brimerel.Automation.Motion.Framework.QueuedCommands
 			// NotSupportedException and not as an argument error.
 			if (manualStop && !platform.Configuration.SupportsManualStop)
 			{
-				throw new NotSupportedException(Brimerel.Automation.Motion.Framework.Properties.Resources.moverDoesNotSupportManualStop);
+				throw new NotSupportedException(Brimerel.Automation.Motion.Framework.Resources.moverDoesNotSupportManualStop);
 			}
 			base.Validate(motionDatabase, platform);
 		}
@@ -189,7 +189,7 @@ namespace Brimerel.Automation.Motion.Framework.QueuedCommands
 				{
 					// Reached only if the delta is neither joint nor Cartesian, which the
 					// constructor rejects, so this is reported as an internal error.
-					throw new MoverException(string.Format(System.Globalization.CultureInfo.InvariantCulture, Properties.Resources.internalError, new object[] { "MoveRelative()" }));
+					throw new MoverException(string.Format(System.Globalization.CultureInfo.InvariantCulture, Resources.internalError, new object[] { "MoveRelative()" }));
 				}
 			}
 
@@ -271,7 +271,7 @@ namespace Brimerel.Automation.Motion.Framework.QueuedCommands
 			{
 				// Motor-space deltas and any other location type fail here; only joint and
 				// Cartesian deltas are supported.
-				throw new ArgumentException(Brimerel.Automation.Motion.Framework.Properties.Resources.invalidMotorRelativeMove, "positionDelta");
+				throw new ArgumentException(Brimerel.Automation.Motion.Framework.Resources.invalidMotorRelativeMove, "positionDelta");
 			}
 			else if (positionDelta is JointLocation)
 			{
@@ -279,11 +279,11 @@ namespace Brimerel.Automation.Motion.Framework.QueuedCommands
 				// with either flag is rejected.
 				if (toolRelative)
 				{
-					throw new ArgumentException(Brimerel.Automation.Motion.Framework.Properties.Resources.invalidToolPositionDelta, "positionDelta");
+					throw new ArgumentException(Brimerel.Automation.Motion.Framework.Resources.invalidToolPositionDelta, "positionDelta");
 				}
 				else if (straightLine)
 				{
-					throw new ArgumentException(Brimerel.Automation.Motion.Framework.Properties.Resources.invalidStraightPositionDelta, "positionDelta");
+					throw new ArgumentException(Brimerel.Automation.Motion.Framework.Resources.invalidStraightPositionDelta, "positionDelta");
 				}
 			}
 

@@ -69,7 +69,7 @@ namespace Brimerel.Automation.Motion.Framework.QueuedCommands
 
             // The motor index is not range-checked here or in Validate. An index outside the
             // platform's motor collection fails only at run time, when the command executes.
-            Motor m = mover.MotionPlatform.Motors[this.n];
+            IMotor m = mover.MotionPlatform.Motors[this.n];
             // Only the software position of the motor is set. No motion is commanded, so the
             // physical motor does not move.
             m.SetActualPosition(this.Description, this.Position);
