@@ -714,6 +714,7 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
                     Name = item.Name,
                     Modified = item.Modified,
                     Temporary = item.Temporary,
+                    Comment = item.Comment,
                     Enabled = item.Enabled,
                     HandlerName = item.HandlerName,
                     IconName = item.IconName
@@ -987,9 +988,15 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
         public Collection<ItemIdentification> GetItemNames(string sectionName)
         {
             Section section;
-            // The return value is ignored, so an unknown section name leaves section null and the
-            // loop below throws.
-            sectionDictionary.TryGetValue(sectionName, out section);
+            if (!sectionDictionary.TryGetValue(sectionName, out section))
+            {
+                throw new SectionNotFoundException(
+                    string.Format(
+                    CultureInfo.InvariantCulture,
+                    Resources.sectionNotInDatabase,
+                    sectionName));
+            }
+
             Collection<ItemIdentification> idArray = new Collection<ItemIdentification>();
 
             ItemIdentification id;

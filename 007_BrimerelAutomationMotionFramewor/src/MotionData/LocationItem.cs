@@ -374,9 +374,9 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
         {
             base.CopyIntoClone(clone);
             clone.needsVerification = needsVerification;
-            // The location reference is shared with the clone, not copied, so a change made
-            // through one item's location is seen by the other.
-            clone.location = location;
+            // The location is copied too, so a change made through the clone's location leaves
+            // this item untouched.
+            clone.location = location.DeepClone();
         }
 
         #endregion

@@ -253,8 +253,17 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
 			object[] args = new object[] { iterator, fileName };
 			// ObjectType needs a constructor taking (XPathNavigator, string). The item gets the
 			// shared cursor and must leave it on its own element, because MoveToNext continues
-			// from there. A result that is not an Item is dropped.
-			Item item = descriptor.ObjectType.InvokeMember(null,  System.Reflection.BindingFlags.CreateInstance, null, null, args, CultureInfo.InvariantCulture) as Item;
+			// from there. A result that is not an Item is dropped. The item's own exception, such
+			// as InvalidSectionFileFormatException, is rethrown instead of the reflection wrapper.
+			Item item;
+			try
+			    {
+			    item = descriptor.ObjectType.InvokeMember(null,  System.Reflection.BindingFlags.CreateInstance, null, null, args, CultureInfo.InvariantCulture) as Item;
+			    }
+			catch (System.Reflection.TargetInvocationException tie)
+			    {
+			    throw tie.InnerException;
+			    }
 			if (item != null)
 			    {
 			    // Invalid items are still added, with an error diagnostic, so they remain visible
