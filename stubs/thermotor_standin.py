@@ -12,7 +12,9 @@ answers when no module sits there (it holds the factory Mover.cal in its EEPROM)
 never answers.
 
 Behaviour: a move completes at once; codes 48..66 are the motor's queued commands and a Wait holds
-the queue until a Go with matching flags. Positions, settings, drive mode, brake, user flags,
+the queue until a Go with matching flags. StopOn arms the next move to stop where (condition & mask)
+== match, latching StopConditionNotMet (errorOnFinish) or StopConditionMet (errorOnNotFinish). A
+packet repeated at once (a retry, or a broadcast sent twice) is answered again, not redone. Positions, settings, drive mode, brake, user flags,
 outputs/inputs, errors and EEPROM are kept per module. Geometry of each motor, with d = +1 or -1 the
 direction of HomeDirection (IndexDirection) times the sign of CountsPerRevolution: the home sensor
 input (bit HomeInput) is active where d_home * x >= 0 (x = shaft position in counts, the sensor edge
@@ -214,7 +216,8 @@ class Motor(Module):
         self.commanded = position
 
     def q60(self, mask, bits): self.c60(struct.pack('<HH', mask, bits))
-    def q61(self, mask, match, error_on_finish, error_on_stop): self.stop_on = (mask, match, error_on_finish, error_on_stop)
+    def q61(self, mask, match, error_on_finish, error_on_stop):
+        self.stop_on = (mask, match, error_on_finish, error_on_stop)
     def q62(self, mask, match): pass
     def q64(self, target, *profile): self.move(target)
     def q65(self, delta, *profile): self.move(self.commanded + delta)
@@ -419,13 +422,16 @@ class Bus:
                                 int(value(m, 'HomeInput', 0)), value(m, 'HomeMethod', 'Sensor') == 'HardStop'))
             self.modules.setdefault(motors[-1].address, motors[-1])
         gripper = find(root, 'Gripper')
-        kind = ((gripper.get('{http://www.w3.org/2001/XMLSchema-instance}type') or '') + value(gripper, 'GripperType', '')) if gripper is not None else ''
+        kind = '' if gripper is None else \
+            (gripper.get('{http://www.w3.org/2001/XMLSchema-instance}type') or '') + value(gripper, 'GripperType', '')
         if 'IO' in kind or 'TruBalance' in kind or 'Air' in kind:
             self.actuator_output = int(value(gripper, 'GripperActuatorOutput', 0))
             self.sensor_input = int(value(gripper, 'ObjectSensorInput', 0))
-            self.modules.setdefault(int(value(gripper, 'Address', 0)), Motor(self, int(value(gripper, 'Address', 0)))).io = True
+            address = int(value(gripper, 'Address', 0))
+            self.modules.setdefault(address, Motor(self, address)).io = True
         elif 'Servo' in kind or kind.startswith('OrbitorGripperConfiguration'):
-            self.modules.setdefault(int(value(gripper, 'Address', 0)), Gripper(self, int(value(gripper, 'Address', 0))))
+            address = int(value(gripper, 'Address', 0))
+            self.modules.setdefault(address, Gripper(self, address))
         self.link = None if args.no_link or 32 in self.modules else self.modules.setdefault(32, Link(self, 32))
         if motors and 0 not in self.modules:
             self.modules[0] = motors[0]
@@ -434,7 +440,8 @@ class Bus:
                           for m in motors)
             motors[0].store_file('Mover.cal', ('<?xml version="1.0" encoding="utf-8"?>\n<OrbitorCalibration>'
                                                '<Motor>%s</Motor></OrbitorCalibration>\n' % cal).encode())
-        self.spoil = {a: kind for kind, a in (('checksum', args.bad_checksum), ('sequence', args.bad_sequence)) if a is not None}
+        self.spoil = {a: spoil for spoil, a in (('checksum', args.bad_checksum), ('sequence', args.bad_sequence))
+                      if a is not None}
         self.buffer, self.last_packet, self.last_reply = bytearray(), None, None
 
     def motor_voltage(self):
