@@ -553,7 +553,11 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
                 if (recoveryAction == RecoveryAction.RetryFromStart)
                 {
                     Log("User chose to retry from start.");
-                    Mover.Recover(RecoveryMethod.Cancel);
+                    // A command that Enqueue refused never reached the queue: nothing to cancel.
+                    if (Mover.GetErrorState().RecoveryLevel > 0)
+                    {
+                        Mover.Recover(RecoveryMethod.Cancel);
+                    }
                     // Waits for the mover to settle after the retry-from-start request before the
                     // command is regenerated.
                     Finish(Mover);
@@ -623,7 +627,7 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
         /// Runs a command without asking the operator. Attempt 0 enqueues it. Attempts 1 and 2
         /// resume it with RecoveryMethod.Retry. On the fourth pass (numRetries == 3) it gives up
         /// with UserAbortException. So a command gets at most three tries, and the generator is
-        /// called only once.
+        /// called again only when Enqueue refused the previous attempt.
         /// </summary>
         private void MoverExecuteJustRetry(CommandGenerator commandGenerator)
         {
@@ -656,7 +660,17 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
                         // Reset to Pending so that Finish waits for the recovered run and does not
                         // see the earlier Error state.
                         command.State = CommandState.Pending;
-                        Mover.Recover(RecoveryMethod.Retry);
+                        if (Mover.GetErrorState().RecoveryLevel > 0)
+                        {
+                            Mover.Recover(RecoveryMethod.Retry);
+                        }
+                        else
+                        {
+                            // Enqueue refused the last attempt, so it never reached the queue and
+                            // there is nothing to recover: a new command is enqueued instead.
+                            command = commandGenerator();
+                            Mover.Enqueue(command);
+                        }
                         Finish(Mover, command);
                     }
                     else
