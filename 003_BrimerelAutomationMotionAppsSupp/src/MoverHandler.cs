@@ -757,9 +757,12 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
 
             Log("Waiting for the mover to initialise...");
             OperationInProgress = "Initialising";
-            // The mover reports Initialising until the factory-created instance has finished starting.
+            // The mover reports Off until its main task has started (Off with the power on is not a
+            // reading of its own), then Initialising until it has finished starting.
             // There is no timeout here.
-            while (Mover.GetMoverState().StateSummary == MoverStateSummary.Initialising)
+            for (MoverState moverState = Mover.GetMoverState();
+                moverState.StateSummary == MoverStateSummary.Initialising || (moverState.StateSummary == MoverStateSummary.Off && moverState.IsPowered);
+                moverState = Mover.GetMoverState())
             {
                 System.Threading.Thread.Sleep(ShortDelay);
             }
