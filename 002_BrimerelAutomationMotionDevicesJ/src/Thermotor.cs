@@ -171,6 +171,10 @@ namespace Brimerel.Automation.Motion.Devices.JalleVik
             NoIndexCapture        =  40,
             NotPossible           =  41,
             AlreadyCalibrated     =  42,
+            ModelNumberNotPersonalityNumber = 43,
+            Command               =  44,
+            AddressGroupSpam      =  45,
+            InvalidAlignmentGroup =  46,
             MovingError = 49,         ///< Device failed to follow commanded trajectory
             HoldingError = 50,         ///< Position error while attempting to hold position
             DriverOvertemperature = 51,         ///< Motor driver temperature exceeded
@@ -180,6 +184,12 @@ namespace Brimerel.Automation.Motion.Devices.JalleVik
             DriveOvervoltage = 55,         ///< Driver power supply exceeded safe level
             MotorTempSensorFail = 56,         ///< Failed to read sensible motor temperature
             CommWatchdogTrip = 57,         ///< Communications watchdog tripped
+            FaultShutdown = 58,         ///< Drive shut down by a fault
+            PositionFaultShutdown = 59,         ///< Drive shut down by a position fault
+            CurrentFaultShutdown = 60,         ///< Drive shut down by a current fault
+            PowerDown = 61,         ///< Module powered down
+            MotorPowerDown = 62,         ///< Motor power removed
+            Stall = 63,         ///< Motor stalled
             BadAlignMotion = 64,         ///< Shaft did not move as expected
             BadAlignMeasurement = 65,         ///< Inconsistent measurements made
             IllegalStopOn = 66,         ///< Cannot use stopON to stop this cmd
@@ -191,7 +201,27 @@ namespace Brimerel.Automation.Motion.Devices.JalleVik
             EEPROMEndOfMedia = 114,        ///< EEPROM end of media condition encountered
             ResetByWatchdog = 125,        ///< The hardware watchdog timer has reset the module
             Fatal = 126,        ///< An internal mulfunction has been detected
-            Frinked = 127        ///< The device has been taken over by emissaries
+            Frinked = 127,        ///< The device has been taken over by emissaries
+            MDL_ERROR_MotionErrorBase = 128        ///< Base of the motion errors; add a ModuleError_Motion value
+        }
+
+        /// <summary>
+        /// Motion error offsets, added to ModuleErrorCodes.MDL_ERROR_MotionErrorBase to give the
+        /// module error code. Constants rather than an enum, so the sum stays a ModuleErrorCodes.
+        /// </summary>
+        public static class ModuleError_Motion
+        {
+            public const int PositiveLimit = 1;
+            public const int NegativeLimit = 2;
+            public const int SoftPositiveLimit = 3;
+            public const int SoftNegativeLimit = 4;
+            public const int LowerMargin = 5;
+            public const int UpperMargin = 6;
+            public const int SpeedFollowingError = 7;
+            public const int HWPositiveLimit = 8;
+            public const int HWNegativeLimit = 9;
+            public const int PowerDisable = 10;
+            public const int ControlError = 11;
         }
 
         /// <summary>
@@ -482,6 +512,10 @@ namespace Brimerel.Automation.Motion.Devices.JalleVik
                 case ModuleErrorCodes.NoIndexCapture:       return "The index pulse position has not yet been captured.";
                 case ModuleErrorCodes.NotPossible:          return "The proposed motion cannot be constructed.";
                 case ModuleErrorCodes.AlreadyCalibrated:    return "The motor already has calibration data.";
+                case ModuleErrorCodes.ModelNumberNotPersonalityNumber: return "The module model number does not match its personality number.";
+                case ModuleErrorCodes.Command:              return "The command could not be carried out.";
+                case ModuleErrorCodes.AddressGroupSpam:     return "Conflicting commands sent to an address group.";
+                case ModuleErrorCodes.InvalidAlignmentGroup: return "Invalid alignment group.";
                 case ModuleErrorCodes.MovingError:          return "Moving error.";
                 case ModuleErrorCodes.HoldingError: return "Holding error.";
                 case ModuleErrorCodes.DriverOvertemperature: return "Driver circuit overtemperature.";
@@ -491,6 +525,12 @@ namespace Brimerel.Automation.Motion.Devices.JalleVik
                 case ModuleErrorCodes.DriveOvervoltage: return "Drive power overvoltage.";
                 case ModuleErrorCodes.MotorTempSensorFail: return "Motor temperature sensor failure.";
                 case ModuleErrorCodes.CommWatchdogTrip: return "Communications watchdog timeout.";
+                case ModuleErrorCodes.FaultShutdown: return "Drive shut down by a fault.";
+                case ModuleErrorCodes.PositionFaultShutdown: return "Drive shut down by a position fault.";
+                case ModuleErrorCodes.CurrentFaultShutdown: return "Drive shut down by a current fault.";
+                case ModuleErrorCodes.PowerDown: return "Module powered down.";
+                case ModuleErrorCodes.MotorPowerDown: return "Motor power removed.";
+                case ModuleErrorCodes.Stall: return "Motor stalled.";
                 case ModuleErrorCodes.BadAlignMotion: return "The motor failed to move properly during alignment.";
                 case ModuleErrorCodes.BadAlignMeasurement: return "Inconsistent alignment measurements.";
                 case ModuleErrorCodes.IllegalStopOn: return "Command may not be used with StopOn().";
@@ -503,6 +543,17 @@ namespace Brimerel.Automation.Motion.Devices.JalleVik
                 case ModuleErrorCodes.ResetByWatchdog: return "Module reset by hardware watchdog timer.";
                 case ModuleErrorCodes.Fatal: return "Fatal internal consistency error.";
                 case ModuleErrorCodes.Frinked: return "The device has been commandeered by lemurs.";
+                case ModuleErrorCodes.MDL_ERROR_MotionErrorBase + ModuleError_Motion.PositiveLimit: return "Positive limit reached.";
+                case ModuleErrorCodes.MDL_ERROR_MotionErrorBase + ModuleError_Motion.NegativeLimit: return "Negative limit reached.";
+                case ModuleErrorCodes.MDL_ERROR_MotionErrorBase + ModuleError_Motion.SoftPositiveLimit: return "Soft positive limit reached.";
+                case ModuleErrorCodes.MDL_ERROR_MotionErrorBase + ModuleError_Motion.SoftNegativeLimit: return "Soft negative limit reached.";
+                case ModuleErrorCodes.MDL_ERROR_MotionErrorBase + ModuleError_Motion.LowerMargin: return "Position below the lower margin.";
+                case ModuleErrorCodes.MDL_ERROR_MotionErrorBase + ModuleError_Motion.UpperMargin: return "Position above the upper margin.";
+                case ModuleErrorCodes.MDL_ERROR_MotionErrorBase + ModuleError_Motion.SpeedFollowingError: return "Speed following error.";
+                case ModuleErrorCodes.MDL_ERROR_MotionErrorBase + ModuleError_Motion.HWPositiveLimit: return "Hardware positive limit switch tripped.";
+                case ModuleErrorCodes.MDL_ERROR_MotionErrorBase + ModuleError_Motion.HWNegativeLimit: return "Hardware negative limit switch tripped.";
+                case ModuleErrorCodes.MDL_ERROR_MotionErrorBase + ModuleError_Motion.PowerDisable: return "Drive power disabled.";
+                case ModuleErrorCodes.MDL_ERROR_MotionErrorBase + ModuleError_Motion.ControlError: return "Control error.";
                 default:                    return "Unknown ModuleErrorCode.";
             }
         }

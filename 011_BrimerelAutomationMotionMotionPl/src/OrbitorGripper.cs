@@ -88,13 +88,13 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
     }
 
     /// <summary>
-    /// Starts as NotGripping; no method here changes it, so it stays that way unless an internal
+    /// Starts as Opened; no method here changes it, so it stays that way unless an internal
     /// caller sets it.
     /// </summary>
     public OrbitorGripper(OrbitorMotionPlatform platform)
     {
       this.platform = platform;
-      this.commandState = GripCommandState.NotGripping;
+      this.commandState = GripCommandState.Opened;
     }
   }
 }

@@ -78,7 +78,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
         {
             // Distance here is the synthetic value set in PollStatus: 1.0 while opening, 0 when an
             // object is sensed, and 0.5 otherwise.
-            return (CommandState == GripCommandState.Gripping && Distance >= settings.ObjectDetectionWidth);
+            return (CommandState == GripCommandState.Closed && Distance >= settings.ObjectDetectionWidth);
         }
 
         /// <summary>
@@ -101,18 +101,18 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
         {
             base.Check(description, expectPlate, settings);
             bool platePresent = false;
-            if (CommandState == GripCommandState.Gripping)
+            if (CommandState == GripCommandState.Closed)
             {
                 platePresent = (Distance >= settings.ObjectDetectionWidth);
             }
 
             if (expectPlate && !platePresent)
             {
-                throw new MissingObjectInGripperException(Properties.Resources.PlateNotInGripper);
+                throw new MissingObjectInGripperException(Resources.PlateNotInGripper);
             }
             if (!expectPlate && platePresent)
             {
-                throw new UnexpectedObjectInGripperException(Properties.Resources.PlateInGripper);
+                throw new UnexpectedObjectInGripperException(Resources.PlateInGripper);
             }
         }
 
@@ -136,7 +136,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
                 );
             // The state and the delay are set before the wait, so Finished reflects this command
             // while WaitForGripper polls it.
-            CommandState = GripCommandState.Gripping;
+            CommandState = GripCommandState.Closed;
             StartCommandDelay(config.GripperActuateDelay);
             Platform.WaitForGripper();
         }
@@ -158,7 +158,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
                 actuatorBit,    // Mask of outputs to change.
                 actuatorBit     // Setting for those outputs. Gripper open is 1
                 );
-            CommandState = GripCommandState.Opening;
+            CommandState = GripCommandState.Opened;
             StartCommandDelay(config.GripperActuateDelay);
             Platform.WaitForGripper();
         }
@@ -176,11 +176,11 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
             // been issued yet after start-up.
             if ((outputStatus & actuatorBit) != 0)
             {
-                CommandState = GripCommandState.Opening;
+                CommandState = GripCommandState.Opened;
             }
             else
             {
-                CommandState = GripCommandState.Gripping;
+                CommandState = GripCommandState.Closed;
             }
         }
 
@@ -202,7 +202,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
                 module.Status(out powerOn, out stepLost, out inputStatus, out enCount, out encoderError, out outputStatus);
                 // The sensor bit is tested against the output status word, not inputStatus.
                 objectPresent = ((outputStatus & objectSensorBit) != 0);
-                if (CommandState == GripCommandState.Opening)
+                if (CommandState == GripCommandState.Opened)
                 {
                     // While opening, Distance is 1.0, which keeps object detection independent of
                     // the sensor.
@@ -227,7 +227,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
                     new HardwareException(
                         string.Format(
                             CultureInfo.InvariantCulture,
-                            Properties.Resources.GripperTransportExceptionMessage,
+                            Resources.GripperTransportExceptionMessage,
                             tex.Message),
                         tex));
             }
@@ -241,7 +241,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
                     new MotionPlatformException(
                         string.Format(
                             CultureInfo.InvariantCulture,
-                            Properties.Resources.GripperUnexpectedException,
+                            Resources.GripperUnexpectedException,
                             ex.Message),
                         ex));
             }

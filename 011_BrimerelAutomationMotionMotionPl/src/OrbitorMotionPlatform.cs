@@ -540,7 +540,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
                     Thread.Sleep(Configuration.BrakeEngagementDelay);
                 }
 
-                this.broadcast.DriveModeSet(Thermotor.DriveModeType.Amp);
+                this.broadcast.DriveModeSet(Thermotor.DriveModeType.Off);
 
             }
             catch
@@ -559,7 +559,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
                     try
                     {
                         m.Motor.BrakeReleaseSet(false);
-                        m.Motor.DriveModeSet(Thermotor.DriveModeType.Amp);
+                        m.Motor.DriveModeSet(Thermotor.DriveModeType.Off);
                         ++powerChangesMade;
                     }
                     catch
@@ -622,7 +622,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
                     {
                         m.Motor.BrakeReleaseSet(true);
                         // Limp motors get power but stay in amplifier mode, not run mode.
-                        m.Motor.DriveModeSet(m.IsLimp ? Thermotor.DriveModeType.Amp : Thermotor.DriveModeType.Run);
+                        m.Motor.DriveModeSet(m.IsLimp ? Thermotor.DriveModeType.Off : Thermotor.DriveModeType.ClosedLoop);
                     }
                 }
 
@@ -752,8 +752,8 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
             {
                 if (this.ErrorList.Count == 0)
                 {
-                    ThermotorException driveVoltageException = new ThermotorException(Thermotor.ModuleErrorCodesToString(Thermotor.ModuleErrorCodes.DriveVoltageShutdown));
-                    driveVoltageException.ModuleErrorCode = (int)Thermotor.ModuleErrorCodes.DriveVoltageShutdown;
+                    ThermotorException driveVoltageException = new ThermotorException(Thermotor.ModuleErrorCodesToString(Thermotor.ModuleErrorCodes.DriveUndervoltage));
+                    driveVoltageException.ModuleErrorCode = (int)Thermotor.ModuleErrorCodes.DriveUndervoltage;
 
                     this.ErrorList.Add(new NotReadyException(Resources.NoDriveVoltage, driveVoltageException));
                 }
@@ -847,7 +847,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
                     {
                         case Thermotor.ModuleErrorCodes.FaultShutdown:
                         case Thermotor.ModuleErrorCodes.PositionFaultShutdown:
-                        case Thermotor.ModuleErrorCodes.DriveVoltageShutdown:
+                        case Thermotor.ModuleErrorCodes.DriveUndervoltage:
                         case Thermotor.ModuleErrorCodes.CurrentFaultShutdown:
                             PowerDownMotors(false);
                             DiscardSubsequentErrors();
@@ -1199,7 +1199,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
                 // every axis starts on one telegram.
                 m.Motor.Wait(MotorGoFlag, MotorGoFlag);
 
-                if (m.Config.ObjectDetectionBits != 0  && ((options & (MoveElementOptions.OptionPauseOnOD | MoveElementOptions.OptionAbortOnOD)) != 0))
+                if (m.Config.ObjectDetectionBits != 0  && ((options & (MoveElementOptions.StopOnObjectDetected | MoveElementOptions.ErrorOnObjectDetected)) != 0))
                 {
                     // Makes the motor stop when its object-detection bits are raised. Object
                     // detection takes precedence over manual stop for a motor with detection bits,
@@ -1208,7 +1208,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
                     motorsWithDetectionZonesInvolved |= (uint)1 << i;
                 }
 
-                else if (((options & MoveElementOptions.OptionManualStop) != 0))
+                else if (((options & MoveElementOptions.ManualStopAllowed) != 0))
                 {
                     m.Motor.StopOn(MotorManualStopFlag, MotorManualStopFlag, false, false);
                     motorsWithDetectionZonesInvolved |= (uint)1 << i;
@@ -1241,19 +1241,19 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
 
                     if (objectDetected)
                     {
-                        if ((options & MoveElementOptions.OptionAbortOnOD) != 0)
+                        if ((options & MoveElementOptions.ErrorOnObjectDetected) != 0)
                         {
                             // This is thrown after Finish(), so the realtime sequence opened by
                             // the caller is still open here.
                             throw new MotionException(Resources.ObjectSensorTripped);
                         }
 
-                        if ((options & MoveElementOptions.OptionPauseOnOD) != 0)
+                        if ((options & MoveElementOptions.StopOnObjectDetected) != 0)
                         {
                             // No op - we'd be out of the detection zone already since it caused a stop.
                         }
 
-                        if ((options & MoveElementOptions.OptionManualStop) != 0)
+                        if ((options & MoveElementOptions.ManualStopAllowed) != 0)
                         {
                             // No op - we'd be out of the detection zone already since it caused a stop.
                         }
@@ -1379,13 +1379,13 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
 
                 switch (Configuration.Gripper.GripperType)
                 {
-                    case GripperType.NoGripper:
+                    case GripperType.None:
                         this.gripper = new OrbitorGripper(this);
                         break;
-                    case GripperType.ServoDriven:
+                    case GripperType.Servo:
                         this.gripper = new OrbitorServoGripper(this, this.transport, this.Configuration.Gripper as OrbitorServoGripperConfiguration);
                         break;
-                    case GripperType.IOValve:
+                    case GripperType.Air:
                     case GripperType.TruBalance:
                         this.gripper = new OrbitorIOGripper(this, this.transport, this.Configuration.Gripper as OrbitorIOGripperConfiguration);
                         break;
@@ -1719,7 +1719,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
                                         // to the motor's own start force over 0.5, so alignment
                                         // starts without a jolt.
                                         this.motor[i].Motor.ForceRamp(false, 0, 0, 0);
-                                        this.motor[i].Motor.DriveModeSet(Thermotor.DriveModeType.Force);
+                                        this.motor[i].Motor.DriveModeSet(Thermotor.DriveModeType.OpenLoop);
                                         this.motor[i].Motor.ForceRamp(false, startForce, minimumNonzeroVelocityForce, 0.5f);
                                         this.motor[i].Motor.BrakeReleaseSet(true);
                                         this.motor[i].Motor.Align((Thermotor.AlignMethodType)m.Config.AlignmentMethod);
@@ -1882,7 +1882,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
                     throw new NotSupportedException(Resources.NoStraightLine);
                 }
 
-                if ((element.Options & (MoveElementOptions.OptionAbortOnOD | MoveElementOptions.OptionPauseOnOD | MoveElementOptions.OptionManualStop)) != 0)
+                if ((element.Options & (MoveElementOptions.ErrorOnObjectDetected | MoveElementOptions.StopOnObjectDetected | MoveElementOptions.ManualStopAllowed)) != 0)
                 {
                     // Any stop option forces element-by-element moves, because the blend path arms
                     // no stop conditions.

@@ -152,9 +152,9 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
                     args = new object[] { n, e.Message };
                     return new MotionException(string.Format(CultureInfo.InvariantCulture, "Motion error on motor {0}: {1}", args), e);
                     
-                case Thermotor.ModuleErrorCodes.MDL_ERROR_MotionErrorBase + Thermotor.ModuleError_Motion.Fatal:
-                case Thermotor.ModuleErrorCodes.MDL_ERROR_MotionErrorBase + Thermotor.ModuleError_Motion.Overheat:
-                case Thermotor.ModuleErrorCodes.MDL_ERROR_MotionErrorBase + Thermotor.ModuleError_Motion.PositionFollowingError:
+                case Thermotor.ModuleErrorCodes.Fatal:
+                case Thermotor.ModuleErrorCodes.MotorOvertemperature:
+                case Thermotor.ModuleErrorCodes.MovingError:
                 case Thermotor.ModuleErrorCodes.MDL_ERROR_MotionErrorBase + Thermotor.ModuleError_Motion.SpeedFollowingError:
                 case Thermotor.ModuleErrorCodes.MDL_ERROR_MotionErrorBase + Thermotor.ModuleError_Motion.HWPositiveLimit:
                 case Thermotor.ModuleErrorCodes.MDL_ERROR_MotionErrorBase + Thermotor.ModuleError_Motion.HWNegativeLimit:
@@ -163,7 +163,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
                     args = new object[] { n, e.Message };
                     return new HardwareException(string.Format(CultureInfo.InvariantCulture, "Hardware failure on motor {0}: {1}", args), e);
                     
-                case Thermotor.ModuleErrorCodes.MDL_ERROR_MotionErrorBase + Thermotor.ModuleError_Motion.PositionAlign:
+                case Thermotor.ModuleErrorCodes.NotAligned:
                     args = new object[] { n, e.Message };
                     return new NotReadyException(string.Format(CultureInfo.InvariantCulture, "Error on motor {0}: {1}", args), e);
             }
@@ -375,7 +375,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
 
             Motor.Halt(false);
             Motor.BrakeReleaseSet(false);
-            Motor.DriveModeSet(Thermotor.DriveModeType.DISABLED);
+            Motor.DriveModeSet(Thermotor.DriveModeType.Off);
 
             IsLimp = false;
 
@@ -463,9 +463,9 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
             // IsHomed always true and IsLimp always false.
             switch ((Thermotor.AlignMethodType)Config.AlignmentMethod)
             {
-                case Thermotor.AlignMethodType.OFF:
-                case Thermotor.AlignMethodType.RELATIVE:
-                case Thermotor.AlignMethodType.PASSIVE:
+                case Thermotor.AlignMethodType.Simple:
+                case Thermotor.AlignMethodType.Symmetric:
+                case Thermotor.AlignMethodType.Projective:
                     isPassive = false;
                     break;
                 default:
@@ -532,12 +532,12 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
                 {
                     ushort ie = 0;
 
-                    // Alignment is latched: once the module reports anything but NONE, it is not
+                    // Alignment is latched: once the module reports anything but NotAligned, it is not
                     // queried again.
                     if (!IsAligned)
                     {
                         Motor.AlignmentStateGet(out var alignment);
-                        if (alignment != Thermotor.AlignmentType.NONE)
+                        if (alignment != Thermotor.AlignmentType.NotAligned)
                         {
                             isAligned = true;
                         }
@@ -756,7 +756,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
                     // Power is needed only to engage the drive; going limp works unpowered.
                     Platform.EnsurePowered();
                 }
-                Motor.DriveModeSet(limp ? Thermotor.DriveModeType.DISABLED : Thermotor.DriveModeType.PARK);
+                Motor.DriveModeSet(limp ? Thermotor.DriveModeType.Off : Thermotor.DriveModeType.ClosedLoop);
                 Platform.Finish();
             }
 

@@ -62,7 +62,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
         {
             // Presence is only reported while gripping. A finger distance at or above the
             // detection width means the fingers stopped on an object.
-            return (CommandState == GripCommandState.Gripping && Distance >= settings.ObjectDetectionWidth);
+            return (CommandState == GripCommandState.Closed && Distance >= settings.ObjectDetectionWidth);
         }
 
         /// <summary>
@@ -86,7 +86,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
             // The base check runs first, so its own failures are raised before the plate test.
             base.Check(description, expectPlate, settings);
             bool platePresent = false;
-            if (CommandState == GripCommandState.Gripping)
+            if (CommandState == GripCommandState.Closed)
             {
                 // When the gripper is open or releasing, no plate is ever reported, whatever the
                 // distance.
@@ -95,11 +95,11 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
 
             if (expectPlate && !platePresent)
             {
-                throw new MissingObjectInGripperException(Properties.Resources.PlateNotInGripper);
+                throw new MissingObjectInGripperException(Resources.PlateNotInGripper);
             }
             if (!expectPlate && platePresent)
             {
-                throw new UnexpectedObjectInGripperException(Properties.Resources.PlateInGripper);
+                throw new UnexpectedObjectInGripperException(Resources.PlateInGripper);
             }
         }
 
@@ -118,7 +118,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
             // CommandState changes only after the wait returns. If the close or the wait throws,
             // the previous state is kept.
             Platform.WaitForGripper();
-            CommandState = GripCommandState.Gripping;
+            CommandState = GripCommandState.Closed;
         }
 
         /// <summary>
@@ -133,19 +133,19 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
         {
             base.Open(description, settings);
             // OpenDistance equal to 1000000 selects a full open at the given force. Any other
-            // value is treated as a target width, and the state is set to Releasing rather than
-            // Opening.
+            // value is treated as a target width, and the state is set to AtDistance rather than
+            // Opened.
             if (settings.OpenDistance == 1000000)
             {
                 gripper.GripOpen((float)settings.Force);
                 Platform.WaitForGripper();
-                CommandState = GripCommandState.Opening;
+                CommandState = GripCommandState.Opened;
             }
             else // open to given width, less than full open
             {
                 gripper.GripTo((float)settings.OpenDistance);
                 Platform.WaitForGripper();
-                CommandState = GripCommandState.Releasing;
+                CommandState = GripCommandState.AtDistance;
             }
         }
 
@@ -161,11 +161,11 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
         public override void GripTo(string description, double distance, GripperSettings settings)
         {
             base.GripTo(description, distance, settings);
-            // Moving to a width leaves the state as Releasing, so ObjectInGripper and Check report
+            // Moving to a width leaves the state as AtDistance, so ObjectInGripper and Check report
             // no plate afterwards.
             gripper.GripTo((float)distance);
             Platform.WaitForGripper();
-            CommandState = GripCommandState.Releasing;
+            CommandState = GripCommandState.AtDistance;
         }
 
         /// <summary>
@@ -210,7 +210,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
                     new HardwareException(
                         string.Format(
                             CultureInfo.InvariantCulture,
-                            Properties.Resources.GripperTransportExceptionMessage,
+                            Resources.GripperTransportExceptionMessage,
                             tex.Message),
                         tex));
             }
@@ -224,7 +224,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
                     new MotionPlatformException(
                         string.Format(
                             CultureInfo.InvariantCulture,
-                            Properties.Resources.GripperUnexpectedException,
+                            Resources.GripperUnexpectedException,
                             ex.Message),
                         ex));
             }
@@ -252,7 +252,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
                     throw new HardwareException(
                         string.Format(
                             CultureInfo.InvariantCulture,
-                            Properties.Resources.IncompatibleGripperFirmware,
+                            Resources.IncompatibleGripperFirmware,
                             RequiredGripperVersion,
                             motorVersion));
                 }
@@ -303,10 +303,10 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
             // close the gripper using the default force
             try
             {
-                // There is no WaitForGripper here, so the state is marked as Gripping as soon as
+                // There is no WaitForGripper here, so the state is marked as Closed as soon as
                 // the command is accepted.
                 Gripper.GripClose((float)Config.DefaultGripperSettings.Force);
-                CommandState = GripCommandState.Gripping;
+                CommandState = GripCommandState.Closed;
             }
             catch (ThermotorGripperException tex)
             {

@@ -151,7 +151,12 @@ namespace Brimerel.Automation.Motion.Framework.MotionPlatforms
 		/// <summary>
 		/// Other.
 		/// </summary>
-		Other
+		Other,
+
+		/// <summary>
+		/// A TruBalance gripper, driven through Thermotor I/O like an air gripper.
+		/// </summary>
+		TruBalance
 	}
 
 }

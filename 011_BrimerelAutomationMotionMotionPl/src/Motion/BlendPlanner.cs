@@ -222,7 +222,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor.Motion
 				double radius;
 				switch (Config.Joints[i].Type)
 				{
-					case JointType.Angular:
+					case JointType.Rotational:
 						radius = start.AngularRadius;
 						break;
 					case JointType.Linear:

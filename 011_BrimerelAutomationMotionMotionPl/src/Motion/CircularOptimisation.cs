@@ -25,7 +25,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor.Motion
         if (((jointVector >> i) & 1) == 0)
           continue;
         OrbitorJointConfiguration c = configuration.Joints[i] as OrbitorJointConfiguration;
-        if (c.CircularShortcutEnable && (c.Type == JointType.Rotary || c.Type == JointType.Circular) && c.CycleLength != 0)
+        if (c.CircularShortcutEnable && c.Type == JointType.Rotational && c.CycleLength != 0)
         {
           // First push back into the canonical range before doing anything else.
           l[i] = cl[i] + ((l[i] - cl[i]) % c.CycleLength);
