@@ -200,10 +200,9 @@ namespace Brimerel.Automation.Motion.Kinematics.Brimerel.Orbitor
             Transform xform = cIn.Position.DeepClone();                     // get a modifiable copy of the arm position
             xform.Orientation = ~Configuration.BaseTransform.Orientation * xform.Orientation;        //remove base orientation
 
-            // Undoing the base rotation is done before subtracting the base position, so the base
-            // position is subtracted in the rotated frame. Changing this order gives a different
-            // result whenever the base is both rotated and displaced.
-            xform.Position = Quaternion.Rotate(xform.Position, ~Configuration.BaseTransform.Orientation) - Configuration.BaseTransform.Position;  //remove rotation about base axis, and then remove displacement to base coordinates
+            // The base position is subtracted before the base rotation is undone, which reverses
+            // ToCartesian (P = base position + base rotation applied to the arm displacement).
+            xform.Position = Quaternion.Rotate(xform.Position - Configuration.BaseTransform.Position, ~Configuration.BaseTransform.Orientation);  //remove displacement to base coordinates, and then remove rotation about base axis
             xform.Orientation *= ~toolTransform.Orientation;                //remove orientation (angle of tool relative to arm)
             // The tool offset is removed in the arm frame after its orientation, which reverses
             // the order ToCartesian applies them in.

@@ -52,7 +52,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Null
       {
           Platform.Log(string.Format(CultureInfo.InvariantCulture, "{0} MotionPlatform GripTo({1}, {2}) called.",
               Platform.PlatformName, distance, description));
-          CommandState = GripCommandState.GripTo;
+          CommandState = GripCommandState.AtDistance;
           Distance = distance;
       }
 
@@ -60,7 +60,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Null
       {
           Platform.Log(string.Format(CultureInfo.InvariantCulture, "NullMotionPlatform GripOpen({1}) called.",
               Platform.PlatformName, description));
-          CommandState = GripCommandState.Open;
+          CommandState = GripCommandState.Opened;
           // Default settings fall back to the platform's open distance; otherwise the caller's
           // open distance is used.
           if (settings.IsDefault) 

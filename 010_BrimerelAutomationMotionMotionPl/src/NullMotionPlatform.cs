@@ -253,7 +253,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Null
           // raised between moves is honoured before the next move starts.
           foreach (MoveElement element in elementList)
           {
-             bool manStopAllowed = ((element.Options & MoveOption.AllowManualStop) != 0);
+             bool manStopAllowed = ((element.Options & MoveElementOptions.ManualStopAllowed) != 0);
 
              if (AbortFlag) 
              {
