@@ -162,7 +162,7 @@ namespace Brimerel.Automation.Motion.Framework
         /// </summary>
         public bool IsMotorLimp(int n)
         {
-            if (n < 0 || n > Locations.AxisLocation.NumberOfAxes)
+            if (n < 0 || n >= Locations.AxisLocation.NumberOfAxes)
             {
                 throw new ArgumentOutOfRangeException("n", Resources.motorNumberOutOfRange);
             }

@@ -35,7 +35,7 @@ namespace Brimerel.Automation.Motion.Framework.QueuedCommands {
             base.Validate(motionDatabase, platform);
             // Checked against this platform's axis count when the command is validated; the
             // constructor checks against AxisLocation.NumberOfAxes instead.
-            if (motorNumber > platform.Configuration.NumberOfAxes) {
+            if (motorNumber >= platform.Configuration.NumberOfAxes) {
                 throw new ArgumentOutOfRangeException(Resources.motorNumberOutOfRange);
             }
         }
@@ -47,9 +47,7 @@ namespace Brimerel.Automation.Motion.Framework.QueuedCommands {
         public CalibrateMotor(int motorNumber)
             : this()
         {
-            // Both ends are inclusive, so motorNumber equal to AxisLocation.NumberOfAxes is
-            // accepted here.
-            if (motorNumber < 0 || motorNumber > AxisLocation.NumberOfAxes) {
+            if (motorNumber < 0 || motorNumber >= AxisLocation.NumberOfAxes) {
                 throw new ArgumentOutOfRangeException("motorNumber", Resources.motorNumberOutOfRange);
             }
             MotorNumber = motorNumber;

@@ -69,7 +69,7 @@ namespace Brimerel.Automation.Motion.Framework.QueuedCommands
             base.Validate(motionDatabase, platform);
             // Checked against the axis count of this platform's configuration. The constructor
             // only checks against AxisLocation.NumberOfAxes.
-            if (this.motorNumber > platform.Configuration.NumberOfAxes)
+            if (this.motorNumber >= platform.Configuration.NumberOfAxes)
             {
                 throw new ArgumentOutOfRangeException(Resources.motorNumberOutOfRange);
             }
@@ -93,8 +93,8 @@ namespace Brimerel.Automation.Motion.Framework.QueuedCommands
         public HomeMotor(int motorNumber)
             : this()
         {
-            // Rejects negative numbers and numbers above AxisLocation.NumberOfAxes.
-            if (motorNumber < 0 || motorNumber > AxisLocation.NumberOfAxes)
+            // Rejects negative numbers and numbers from AxisLocation.NumberOfAxes up.
+            if (motorNumber < 0 || motorNumber >= AxisLocation.NumberOfAxes)
             {
                 throw new ArgumentOutOfRangeException("motorNumber", Resources.motorNumberOutOfRange);
             }

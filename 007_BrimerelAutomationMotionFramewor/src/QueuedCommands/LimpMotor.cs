@@ -11,14 +11,14 @@ namespace Brimerel.Automation.Motion.Framework.QueuedCommands
     : QueuedCommand
   {
 		/// <summary>
-		/// Stored as given. The two-argument constructor accepts 0 through
+		/// Stored as given. The two-argument constructor accepts 0 up to, not including,
 		/// AxisLocation.NumberOfAxes.
 		/// </summary>
-		private int motorNumber; // one-based
+		private int motorNumber; // zero-based
     private bool limp;
 
     /// <summary>
-    /// Motor number, starting from one.
+    /// Motor number, starting from zero.
     /// </summary>
     public int MotorNumber
     {
@@ -80,7 +80,7 @@ namespace Brimerel.Automation.Motion.Framework.QueuedCommands
 		base.Validate(motionDatabase, platform);
     // Base validation runs first. Here the number is compared only against the configured axis
     // count of this platform.
-    if (motorNumber > platform.Configuration.NumberOfAxes)
+    if (motorNumber >= platform.Configuration.NumberOfAxes)
     {
       throw new ArgumentOutOfRangeException(Resources.motorNumberOutOfRange);
     }
@@ -101,12 +101,12 @@ namespace Brimerel.Automation.Motion.Framework.QueuedCommands
     /// <summary>
     /// Constructs this command.
     /// </summary>
-    /// <param name="motorNumber">Motor number, starting from 1. </param>
+    /// <param name="motorNumber">Motor number, starting from 0. </param>
     /// <param name="limp">If true, the motor should be made limp.</param>
     public LimpMotor(int motorNumber, bool limp)
       : this()
     {
-      if (motorNumber < 0 || motorNumber > Locations.AxisLocation.NumberOfAxes)
+      if (motorNumber < 0 || motorNumber >= Locations.AxisLocation.NumberOfAxes)
       {
         throw new ArgumentOutOfRangeException("motorNumber", Resources.motorNumberOutOfRange);
       }
@@ -122,7 +122,7 @@ namespace Brimerel.Automation.Motion.Framework.QueuedCommands
     /// <summary>
     /// Constructs this command.
     /// </summary>
-    /// <param name="motorNumber">Motor number, starting from 1. </param>
+    /// <param name="motorNumber">Motor number, starting from 0. </param>
     /// <param name="limp">If true, the motor should be made limp.</param>
     /// <param name="description">Description of the command.</param>
     /// <param name="sequenceComplete">True if this command completes a sequence</param>
