@@ -427,12 +427,17 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
                 }
 
                 // The root is simply the first node in dictionary order, so it is any node, not a
-                // chosen one. If no section builds a node, RootLGN stays null and the unconnected
-                // check below dereferences it.
+                // chosen one. If no section builds a node, RootLGN stays null and there is no
+                // graph to join, so the build ends here.
                 foreach (KeyValuePair<string, LocationGraphNode> item in NodeList)
                 {
                     RootLGN = item.Value;
                     break;
+                }
+
+                if (rootLGN == null)
+                {
+                    return;
                 }
 
                 // Construct edges
