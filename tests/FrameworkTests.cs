@@ -15,6 +15,7 @@ namespace Brimerel.Tests
     /// Jobs 2, 3, 4, 8 and 9 through the framework's own code: mover and control-system lists,
     /// the motion database on disk, stack sections, state text and location text.
     /// </summary>
+    [Collection("MoverRoot")]
     public class FrameworkTests : IDisposable
     {
         /// <summary>The mover root every test process uses (MOVER_DATABASE_PATH).</summary>
@@ -34,9 +35,14 @@ namespace Brimerel.Tests
 
         private static string CreateMoverRoot()
         {
-            string root = Path.Combine(Path.GetTempPath(), "fwmovers-" + Guid.NewGuid().ToString("N"));
+            // The framework keeps the first root it reads, so one set by another test is kept.
+            string root = Environment.GetEnvironmentVariable("MOVER_DATABASE_PATH");
+            if (string.IsNullOrEmpty(root))
+            {
+                root = Path.Combine(Path.GetTempPath(), "fwmovers-" + Guid.NewGuid().ToString("N"));
+                Environment.SetEnvironmentVariable("MOVER_DATABASE_PATH", root);
+            }
             Directory.CreateDirectory(root);
-            Environment.SetEnvironmentVariable("MOVER_DATABASE_PATH", root);
             return root;
         }
 
