@@ -92,7 +92,7 @@ namespace Brimerel.Tests
             systems.ControlSystemInfoCollection.Add(new ControlSystemInfo
             {
                 Name = "Remote", SystemType = ControlSystemType.Dimension4,
-                NetworkAddress = IPAddress.Parse("10.0.0.2"), MoverRootDirectory = "/remote/Movers"
+                NetworkAddress = IPAddress.Parse("127.0.0.2"), MoverRootDirectory = "/remote/Movers"
             });
             Assert.True(systems.Modified);
             systems.Save();
@@ -101,7 +101,7 @@ namespace Brimerel.Tests
             systems.Load();
             Assert.False(systems.Modified);
             ControlSystemInfo remote = systems.GetControlSystemInfoByName("Remote");
-            Assert.Equal(IPAddress.Parse("10.0.0.2"), remote.NetworkAddress);
+            Assert.Equal(IPAddress.Parse("127.0.0.2"), remote.NetworkAddress);
             Assert.Equal("/remote/Movers", remote.MoverRootDirectory);
             systems.ScanForAvailability();
             Assert.False(remote.Available);
