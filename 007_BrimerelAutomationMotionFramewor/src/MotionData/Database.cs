@@ -427,12 +427,17 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
                 }
 
                 // The root is simply the first node in dictionary order, so it is any node, not a
-                // chosen one. If no section builds a node, RootLGN stays null and the unconnected
-                // check below dereferences it.
+                // chosen one. If no section builds a node, RootLGN stays null and there is no
+                // graph to join, so the build ends here.
                 foreach (KeyValuePair<string, LocationGraphNode> item in NodeList)
                 {
                     RootLGN = item.Value;
                     break;
+                }
+
+                if (rootLGN == null)
+                {
+                    return;
                 }
 
                 // Construct edges
@@ -714,6 +719,7 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
                     Name = item.Name,
                     Modified = item.Modified,
                     Temporary = item.Temporary,
+                    Comment = item.Comment,
                     Enabled = item.Enabled,
                     HandlerName = item.HandlerName,
                     IconName = item.IconName
@@ -987,9 +993,15 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
         public Collection<ItemIdentification> GetItemNames(string sectionName)
         {
             Section section;
-            // The return value is ignored, so an unknown section name leaves section null and the
-            // loop below throws.
-            sectionDictionary.TryGetValue(sectionName, out section);
+            if (!sectionDictionary.TryGetValue(sectionName, out section))
+            {
+                throw new SectionNotFoundException(
+                    string.Format(
+                    CultureInfo.InvariantCulture,
+                    Resources.sectionNotInDatabase,
+                    sectionName));
+            }
+
             Collection<ItemIdentification> idArray = new Collection<ItemIdentification>();
 
             ItemIdentification id;
