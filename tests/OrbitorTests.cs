@@ -73,7 +73,9 @@ namespace Brimerel.Tests
             Mover = SmartMoverFactory.CreateMover(new SmartMoverInfo
             {
                 RelativeDatabasePath = Folder,
-                SystemInfo = ControlSystemInfo.LocalSystem,
+                // Not ControlSystemInfo.LocalSystem: that reads (and fixes) the mover root, which
+                // a rooted database path does not need.
+                SystemInfo = new ControlSystemInfo { Name = "Local", SystemType = ControlSystemType.Local },
             });
             while (Mover.GetMoverState().StateSummary == MoverStateSummary.Initialising)
             {
