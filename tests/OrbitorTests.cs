@@ -23,8 +23,9 @@ namespace Brimerel.Tests
     {
         public readonly ISmartMover Mover;
         public readonly string Folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+        private string PacketLog { get { return Path.Combine(Folder, "packets.log"); } }
         private readonly Process standIn;
-        private readonly StringBuilder packets = new StringBuilder();
+        private int packetsTaken;
         private bool shutDown;
 
         /// <param name="calibration">Mover.cal to write; "" removes it, null keeps the example's.</param>
@@ -59,15 +60,14 @@ namespace Brimerel.Tests
             }
             if (platformTypeName == "OrbitorMotionPlatform")
             {
-                standIn = Process.Start(new ProcessStartInfo("python3",
-                    $"\"{Path.Combine(root, "stubs", "thermotor_standin.py")}\" \"{config}\" -v")
+                // The stand-in logs each packet to the file before it replies, so once a command
+                // has finished the file holds every packet it caused.
+                standIn = Process.Start(new ProcessStartInfo("/bin/sh",
+                    $"-c 'exec python3 \"{Path.Combine(root, "stubs", "thermotor_standin.py")}\" \"{config}\" -v 2>\"{PacketLog}\"'")
                 {
                     UseShellExecute = false,
                     RedirectStandardOutput = true,
-                    RedirectStandardError = true,
                 });
-                standIn.ErrorDataReceived += (sender, e) => { lock (packets) packets.AppendLine(e.Data); };
-                standIn.BeginErrorReadLine();
                 Assert.StartsWith("ready", standIn.StandardOutput.ReadLine() ?? "stand-in did not start");
             }
             Mover = SmartMoverFactory.CreateMover(new SmartMoverInfo
@@ -127,13 +127,10 @@ namespace Brimerel.Tests
         /// </summary>
         public string TakePackets()
         {
-            Thread.Sleep(100);
-            lock (packets)
-            {
-                string s = packets.ToString();
-                packets.Clear();
-                return s;
-            }
+            byte[] log = File.ReadAllBytes(PacketLog);
+            string s = Encoding.ASCII.GetString(log, packetsTaken, log.Length - packetsTaken);
+            packetsTaken = log.Length;
+            return s;
         }
 
         public void Shutdown()
