@@ -360,7 +360,7 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls {
                 case RequiredGripCommandState.Closed:
                     nodeData.Append("  Only use if the gripper is closed.\n");
                     break;
-                case RequiredGripCommandState.Open:
+                case RequiredGripCommandState.Opened:
                     nodeData.Append("  Only use if the gripper is open.\n");
                     break;
                 case RequiredGripCommandState.Any:
@@ -410,7 +410,7 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls {
                 case RequiredGripCommandState.Closed:
                     nodeData.Append("  Only use if the gripper is closed.\n");
                     break;
-                case RequiredGripCommandState.Open:
+                case RequiredGripCommandState.Opened:
                     nodeData.Append("  Only use if the gripper is open.\n");
                     break;
                 case RequiredGripCommandState.Any:
@@ -778,8 +778,8 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls {
 
                     this.ActivePropertyBox = interpolationProperties;
                     break;
-                  case ItemType.Settings:
-                    SettingsItem settings = (SettingsItem)this.MotionDatabase.GetItem(buildFullNodeName(this.currentItemNode), ItemType.Settings);
+                  case ItemType.Speed:
+                    SettingsItem settings = (SettingsItem)this.MotionDatabase.GetItem(buildFullNodeName(this.currentItemNode), ItemType.Speed);
                     SettingsPropertiesForm settingsProperties = new SettingsPropertiesForm(settings, this.SettingsPropertiesHelpClick);
                     settingsProperties.StartPosition = FormStartPosition.CenterParent;
                     settingsProperties.Tag = this.currentItemNode;
@@ -1119,7 +1119,7 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls {
                                 newItem.SectionName = fullSectionName;
                                 newItem.Name = fullNewItemName;
                                 break;
-                              case ItemType.Settings:
+                              case ItemType.Speed:
                                 newItem = new SettingsItem();
                                 newItem.SectionName = fullSectionName;
                                 newItem.Name = fullNewItemName;

@@ -584,8 +584,8 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls
             // powered-mover summaries, and ManualControlAllowed is true. Otherwise every visible
             // row is greyed, and hidden rows stay hidden.
             if ((state.IsValid == false) ||
-                ((state.StateSummary != MoverStateSummary.MoverAndMotorsPowered) &&
-                (state.StateSummary != MoverStateSummary.MoverOnMotorsUnpowered)) ||
+                ((state.StateSummary != MoverStateSummary.Ready) &&
+                (state.StateSummary != MoverStateSummary.Off)) ||
                 (ManualControlOK == false))
             {
                 // Disable all jogging buttons
@@ -707,8 +707,8 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls
                                     enableLinear = true;
                                     break;
 
-                                case MotionPlatforms.JointType.Slide:
-                                case MotionPlatforms.JointType.Stage:
+                                case MotionPlatforms.JointType.LinearStepped:
+                                case MotionPlatforms.JointType.RotationalStepped:
                                     enableStep = true;
                                     break;
                             }
@@ -917,8 +917,8 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls
                         case MotionPlatforms.JointType.Linear:
                             aJointLocation[axis] += aLinearDistance * direction;
                             break;
-                        case MotionPlatforms.JointType.Slide:
-                        case MotionPlatforms.JointType.Stage:
+                        case MotionPlatforms.JointType.LinearStepped:
+                        case MotionPlatforms.JointType.RotationalStepped:
                             aJointLocation[axis] += aStepDistance * direction;
                             break;
                         // Joints of any other type are not jogged, and no move is queued.
@@ -1042,9 +1042,9 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls
             axisNumber = Convert.ToInt32(contextMenuStrip.SourceControl.Tag, System.Globalization.CultureInfo.InvariantCulture);
 
             MotionPlatforms.IMotorState machineAxisState = mover.GetMotorState(axisNumber);
-            bool canBeHomed = ((this.moverConfiguration.Motors[axisNumber].Capabilities & MotionPlatforms.MachineAxisCapabilities.Homeable) != 0);
-            bool canBeLimped = ((this.moverConfiguration.Motors[axisNumber].Capabilities & MotionPlatforms.MachineAxisCapabilities.Limpable) != 0);
-            bool canBeCalibrated = ((this.moverConfiguration.Motors[axisNumber].Capabilities & MotionPlatforms.MachineAxisCapabilities.Calibratable) != 0);
+            bool canBeHomed = ((this.moverConfiguration.Motors[axisNumber].Capabilities & MotionPlatforms.MotionCapabilities.CanHome) != 0);
+            bool canBeLimped = ((this.moverConfiguration.Motors[axisNumber].Capabilities & MotionPlatforms.MotionCapabilities.CanLimp) != 0);
+            bool canBeCalibrated = ((this.moverConfiguration.Motors[axisNumber].Capabilities & MotionPlatforms.MotionCapabilities.CanCalibrate) != 0);
 
             // Homing, limping, calibrating and absolute moves need the motor unlimped. Unlimping
             // needs it limped, and absolute moves also need it homed.

@@ -93,21 +93,21 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls
         {
             get
             {
-                return path.RequiredGripperState == RequiredGripCommandState.RequireGrip;
+                return path.RequiredGripperState == RequiredGripCommandState.Closed;
             }
             set
             {
                 if (value)
                 {
-                    path.RequiredGripperState = RequiredGripCommandState.RequireGrip;
+                    path.RequiredGripperState = RequiredGripCommandState.Closed;
                     return;
                 }
                 // Clearing this flag only resets the state when it currently requires a grip; if
                 // it requires release, that is left alone, so unticking one box never cancels the
                 // other.
-                if (path.RequiredGripperState == RequiredGripCommandState.RequireGrip)
+                if (path.RequiredGripperState == RequiredGripCommandState.Closed)
                 {
-                    path.RequiredGripperState = RequiredGripCommandState.NoRequirement;
+                    path.RequiredGripperState = RequiredGripCommandState.Any;
                 }
             }
         }
@@ -117,7 +117,7 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls
         {
             get
             {
-                return path.RequiredGripperState == RequiredGripCommandState.RequireRelease;
+                return path.RequiredGripperState == RequiredGripCommandState.Opened;
             }
             set
             {
@@ -125,14 +125,14 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls
                 // reads true at a time.
                 if (value)
                 {
-                    path.RequiredGripperState = RequiredGripCommandState.RequireRelease;
+                    path.RequiredGripperState = RequiredGripCommandState.Opened;
                     return;
                 }
                 // Mirror of RequireGripperClosed: only a release requirement is reset, so a grip
                 // requirement set through the other flag survives.
-                if (path.RequiredGripperState == RequiredGripCommandState.RequireRelease)
+                if (path.RequiredGripperState == RequiredGripCommandState.Opened)
                 {
-                    path.RequiredGripperState = RequiredGripCommandState.NoRequirement;
+                    path.RequiredGripperState = RequiredGripCommandState.Any;
                 }
             }
         }

@@ -65,30 +65,30 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls {
         /// </summary>
         public bool RequireGripperClosed {
             get {
-                return region.RequiredGripperState == RequiredGripCommandState.RequireGripperClosed;
+                return region.RequiredGripperState == RequiredGripCommandState.Closed;
             }
             set {
                 if (value == true) {
-                    region.RequiredGripperState = RequiredGripCommandState.RequireGripperClosed;
+                    region.RequiredGripperState = RequiredGripCommandState.Closed;
                 } else {
                     // Clearing this box resets the state only if it still says closed, so it does
                     // not undo an open requirement set by the other box.
-                    if (region.RequiredGripperState == RequiredGripCommandState.RequireGripperClosed) {
-                        region.RequiredGripperState = RequiredGripCommandState.NoGripperRequirement;
+                    if (region.RequiredGripperState == RequiredGripCommandState.Closed) {
+                        region.RequiredGripperState = RequiredGripCommandState.Any;
                     }
                 }
             }
         }
         public bool RequireGripperOpen {
             get {
-                return region.RequiredGripperState == RequiredGripCommandState.RequireGripperOpen;
+                return region.RequiredGripperState == RequiredGripCommandState.Opened;
             }
             set {
                 if (value == true) {
-                    region.RequiredGripperState = RequiredGripCommandState.RequireGripperOpen;
+                    region.RequiredGripperState = RequiredGripCommandState.Opened;
                 } else {
-                    if (region.RequiredGripperState == RequiredGripCommandState.RequireGripperOpen) {
-                        region.RequiredGripperState = RequiredGripCommandState.NoGripperRequirement;
+                    if (region.RequiredGripperState == RequiredGripCommandState.Opened) {
+                        region.RequiredGripperState = RequiredGripCommandState.Any;
                     }
                 }
             }

@@ -6,7 +6,6 @@ using System.Drawing;
 using System.Diagnostics.CodeAnalysis;
 using Brimerel.Automation.Motion.Framework.MotionData;
 using Brimerel.Automation.Motion.Framework.MotionPlatforms;
-using Brimerel.Automation.Motion.Framework.MotionProfiles;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Reflection.Emit;
