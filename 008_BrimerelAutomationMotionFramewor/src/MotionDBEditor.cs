@@ -832,6 +832,8 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls {
                 if (SectionProperties.SectionInfoModified) {
                     this.MotionDatabase.UpdateSectionInfo(SectionProperties.SectionInfo);
                     TreeNode node = (TreeNode)SectionProperties.Tag;
+                    // formatSectionNode adds the subsection and item nodes afresh.
+                    node.Nodes.Clear();
                     this.formatSectionNode(node, SectionProperties.SectionInfo);
                     this.ReportDBModifiedState();
                 }
@@ -1163,8 +1165,9 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls {
                         }
                     }
                 } else {
-                    if (!DBConfiguration.ItemNameIsValid(e.Label)) {
-                        MessageBox.Show(this, Resources.invalidItemName);
+                    // A section node has no parent; sections and items follow different name rules.
+                    if (e.Node.Parent == null ? !DBConfiguration.SectionNameIsValid(e.Label) : !DBConfiguration.ItemNameIsValid(e.Label)) {
+                        MessageBox.Show(this, e.Node.Parent == null ? Resources.invalidSectionName : Resources.invalidItemName);
                         e.CancelEdit = true;
                         e.Node.TreeView.LabelEdit = true;
                         e.Node.BeginEdit();

@@ -133,7 +133,7 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls {
                 if (region.IsValid) {
                     return "";
                 }
-                return "Invalid path data.";
+                return "Invalid region data.";
             }
         }
         public string this[string columnName] {

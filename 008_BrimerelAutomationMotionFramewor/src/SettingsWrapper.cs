@@ -60,7 +60,7 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls {
                 if (settings.IsValid) {
                     return "";
                 }
-                return "Invalid path data.";
+                return "Invalid settings data.";
             }
         }
         /// <summary>
