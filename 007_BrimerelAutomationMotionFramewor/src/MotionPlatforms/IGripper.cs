@@ -151,7 +151,22 @@ namespace Brimerel.Automation.Motion.Framework.MotionPlatforms
 		/// <summary>
 		/// Other.
 		/// </summary>
-		Other
+		Other,
+
+		/// <summary>
+		/// A TruBalance gripper, driven through Thermotor I/O like an air gripper.
+		/// </summary>
+		TruBalance
 	}
 
+}
+
+namespace Brimerel.Automation.Motion.Framework.MotionPlatforms
+{
+	/// <summary>
+	/// A platform gripper: its state and the operations permitted on it.
+	/// </summary>
+	public interface IGripper : IGripperState, IGripperOperations
+	{
+	}
 }
