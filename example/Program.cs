@@ -1,7 +1,12 @@
 using System;
 using System.Globalization;
+using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
 using Brimerel.Automation.Motion.Apps.Support_AG;
+using Brimerel.Automation.Motion.Framework;
+using Brimerel.Automation.Motion.Framework.Forms.Controls;
+using Brimerel.Automation.Motion.Framework.MotionData;
 
 namespace MoverExample
 {
@@ -11,7 +16,8 @@ namespace MoverExample
     /// Each call names an IMoverHandler_AG member and is bound late by name, as a COM automation
     /// client does: a method takes as many following arguments as it has parameters, a property
     /// is read by its name and written as <c>Name=value</c>. AddLogListener and RemoveLogListener
-    /// take the host's own console listener.
+    /// take the host's own console listener. <c>MoverExample.exe &lt;mover&gt; window</c> shows the
+    /// mover in the 008 controls instead.
     /// </summary>
     internal static class Program
     {
@@ -32,9 +38,95 @@ namespace MoverExample
             if (args.Length < 1)
             {
                 Console.Error.WriteLine("usage: MoverExample.exe <mover> <call> [args] [<call> [args]]...");
+                Console.Error.WriteLine("       MoverExample.exe <mover> window");
                 return 2;
             }
+            if (args.Length == 2 && args[1] == "window")
+            {
+                return RunWindow(args[0]);
+            }
             return RunCalls(args[0], args, 1);
+        }
+
+        /// <summary>
+        /// Prepares the mover and shows one form holding MotionDBEditor and SimplifiedDBEditor on
+        /// its database and configuration, MoverJogger and PositionDisplay on the mover, a timer
+        /// that feeds them the mover's state and a button that saves the database. The mover is
+        /// shut down once the form is closed. Returns 0 unless preparing the mover failed.
+        /// </summary>
+        private static int RunWindow(string moverName)
+        {
+            MoverHandler handler = new MoverHandler();
+            handler.LogWriter = Console.Out;
+            int exitCode = 0;
+            try
+            {
+                handler.MoverName = moverName;
+                handler.PrepareMover();
+                ISmartMover mover = handler.Mover;
+                IDatabase database = mover.GetMotionDatabase();
+
+                MotionDBEditor editor = new MotionDBEditor();
+                SimplifiedDBEditor sections = new SimplifiedDBEditor();
+                MoverJogger jogger = new MoverJogger();
+                PositionDisplay position = new PositionDisplay();
+                Button save = new Button();
+                save.Text = "Save";
+                save.Click += (s, e) =>
+                {
+                    database.Save();
+                    editor.RefreshDatabase();
+                    sections.RefreshDatabase();
+                };
+                FlowLayoutPanel panel = new FlowLayoutPanel();
+                panel.AutoSize = true;
+                panel.Controls.AddRange(new Control[] { sections, editor, jogger, position, save });
+                Form form = new Form();
+                form.Text = "MoverExample: " + moverName;
+                form.AutoSize = true;
+                form.Controls.Add(panel);
+
+                editor.OpenDatabase(database, mover.GetConfiguration());
+                sections.OpenDatabase(database, mover.GetConfiguration());
+                // "+" leaves the new section to the host; the tree follows the list's changes.
+                sections.AddButtonClicked += (s, e) =>
+                {
+                    int n = 1;
+                    while (database.GetSectionInfoList().Any(i => i.Name == "Section" + n))
+                    {
+                        n++;
+                    }
+                    database.CreateSection("Section" + n);
+                    sections.RefreshDatabase();
+                    sections.SelectSection("Section" + n);
+                };
+                sections.SelectedSectionChanged += (s, e) => editor.RefreshDatabase();
+                jogger.Open(mover);
+                position.MoverConfiguration = mover.GetConfiguration();
+
+                Timer timer = new Timer();
+                timer.Interval = 200;
+                timer.Tick += (s, e) =>
+                {
+                    MoverState state = mover.GetMoverState();
+                    jogger.UpdateMoverState(state);
+                    position.UpdatePosition(state, mover.GetToolTransform());
+                };
+                timer.Start();
+                Application.Run(form);
+                timer.Stop();
+                jogger.Close();
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("Error: " + e.GetType().Name + ": " + e.Message);
+                exitCode = 1;
+            }
+            if (handler.Mover != null)
+            {
+                handler.Shutdown();
+            }
+            return exitCode;
         }
 
         /// <summary>
