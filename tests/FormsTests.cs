@@ -213,13 +213,25 @@ namespace Brimerel.Tests
                     EndLabelEdit(editor, Node(tree, "Tray", "speeds", "New_Item"), "medium");
                     Assert.NotNull(db.GetItem("Tray:medium", ItemType.Speed));
 
-                    // Rename the item, mark a location untested, delete an item.
+                    // Rename the item, mark locations untested and tested, delete an item.
                     EndLabelEdit(editor, Node(tree, "Tray", "speeds", "medium"), "quick");
                     Assert.NotNull(db.GetItem("Tray:quick", ItemType.Speed));
-                    Menu(editor, Node(tree, "Deck", "locations", "safe"), "ItemMarkUntested_Click");
-                    Assert.True(((LocationItem)db.GetItem("Deck:safe", ItemType.Location)).NeedsVerification);
+                    Func<string, bool> untested = name => ((LocationItem)db.GetItem("Deck:" + name, ItemType.Location)).NeedsVerification;
+                    Menu(editor, Node(tree, "Deck"), "SectionMarkUntested_Click");
+                    Assert.True(untested("safe") && untested("reader"));
+                    Menu(editor, Node(tree, "Deck", "locations", "safe"), "ItemMarkTested_Click");
+                    Assert.False(untested("safe"));
+                    Menu(editor, Node(tree, "Deck"), "SectionMarkTested_Click");
+                    Assert.False(untested("reader"));
                     Menu(editor, Node(tree, "Deck", "paths", "toReader"), "ItemDelete_Click");
                     Assert.Null(db.GetItem("Deck:toReader", ItemType.Path));
+
+                    // Recalculate derived locations: p[2] lies between p[1] and the moved p[3].
+                    LocationItem p3 = (LocationItem)db.GetItem("Deck:p[3]", ItemType.Location);
+                    ((JointLocation)p3.Location)[0] = 50;
+                    db.UpdateItem(p3);
+                    Menu(editor, Node(tree, "Deck"), "SectionRecalculate_Click");
+                    Assert.Equal(30, ((JointLocation)((LocationItem)db.GetItem("Deck:p[2]", ItemType.Location)).Location)[0], 6);
 
                     // Section Properties: the comment reaches the database and the node keeps its six subsections.
                     Menu(editor, Node(tree, "Tray"), "SectionProperties_Click");
