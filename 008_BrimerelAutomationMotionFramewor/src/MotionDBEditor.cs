@@ -360,7 +360,7 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls {
                 case RequiredGripCommandState.Closed:
                     nodeData.Append("  Only use if the gripper is closed.\n");
                     break;
-                case RequiredGripCommandState.Open:
+                case RequiredGripCommandState.Opened:
                     nodeData.Append("  Only use if the gripper is open.\n");
                     break;
                 case RequiredGripCommandState.Any:
@@ -410,7 +410,7 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls {
                 case RequiredGripCommandState.Closed:
                     nodeData.Append("  Only use if the gripper is closed.\n");
                     break;
-                case RequiredGripCommandState.Open:
+                case RequiredGripCommandState.Opened:
                     nodeData.Append("  Only use if the gripper is open.\n");
                     break;
                 case RequiredGripCommandState.Any:
@@ -778,8 +778,8 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls {
 
                     this.ActivePropertyBox = interpolationProperties;
                     break;
-                  case ItemType.Settings:
-                    SettingsItem settings = (SettingsItem)this.MotionDatabase.GetItem(buildFullNodeName(this.currentItemNode), ItemType.Settings);
+                  case ItemType.Speed:
+                    SettingsItem settings = (SettingsItem)this.MotionDatabase.GetItem(buildFullNodeName(this.currentItemNode), ItemType.Speed);
                     SettingsPropertiesForm settingsProperties = new SettingsPropertiesForm(settings, this.SettingsPropertiesHelpClick);
                     settingsProperties.StartPosition = FormStartPosition.CenterParent;
                     settingsProperties.Tag = this.currentItemNode;
@@ -832,6 +832,8 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls {
                 if (SectionProperties.SectionInfoModified) {
                     this.MotionDatabase.UpdateSectionInfo(SectionProperties.SectionInfo);
                     TreeNode node = (TreeNode)SectionProperties.Tag;
+                    // formatSectionNode adds the subsection and item nodes afresh.
+                    node.Nodes.Clear();
                     this.formatSectionNode(node, SectionProperties.SectionInfo);
                     this.ReportDBModifiedState();
                 }
@@ -1119,7 +1121,7 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls {
                                 newItem.SectionName = fullSectionName;
                                 newItem.Name = fullNewItemName;
                                 break;
-                              case ItemType.Settings:
+                              case ItemType.Speed:
                                 newItem = new SettingsItem();
                                 newItem.SectionName = fullSectionName;
                                 newItem.Name = fullNewItemName;
@@ -1163,8 +1165,9 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls {
                         }
                     }
                 } else {
-                    if (!DBConfiguration.ItemNameIsValid(e.Label)) {
-                        MessageBox.Show(this, Resources.invalidItemName);
+                    // A section node has no parent; sections and items follow different name rules.
+                    if (e.Node.Parent == null ? !DBConfiguration.SectionNameIsValid(e.Label) : !DBConfiguration.ItemNameIsValid(e.Label)) {
+                        MessageBox.Show(this, e.Node.Parent == null ? Resources.invalidSectionName : Resources.invalidItemName);
                         e.CancelEdit = true;
                         e.Node.TreeView.LabelEdit = true;
                         e.Node.BeginEdit();
