@@ -71,27 +71,8 @@ namespace Brimerel.Automation.Motion.Framework.MotionPlatforms
 		/// <exception cref="FormatException">The text is not in that form.</exception>
 		public static GripperSettings Parse(string s)
 		{
-			if (s == null)
-			{
-				throw new ArgumentNullException("s");
-			}
-
-			string content = s.Trim();
-			if (content.StartsWith("{", StringComparison.Ordinal) && content.EndsWith("}", StringComparison.Ordinal))
-			{
-				content = content.Substring(1, content.Length - 2);
-			}
-
-			string[] parts = content.Split(',');
-			if (parts.Length != 3)
-			{
-				throw new FormatException(s);
-			}
-
-			return new GripperSettings(
-				double.Parse(parts[0], NumberStyles.Float, CultureInfo.InvariantCulture),
-				double.Parse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture),
-				double.Parse(parts[2], NumberStyles.Float, CultureInfo.InvariantCulture));
+			double[] values = MotionSettings.ParseTriple(s);
+			return new GripperSettings(values[0], values[1], values[2]);
 		}
 
 		/// <summary>Formats these settings as "{force, openDistance, objectDetectionWidth}".</summary>

@@ -88,6 +88,17 @@ namespace Brimerel.Automation.Motion.Framework.MotionPlatforms
 		/// <exception cref="FormatException">The text is not in that form.</exception>
 		public static MotionSettings Parse(string s)
 		{
+			double[] values = ParseTriple(s);
+			return new MotionSettings(values[0], values[1], values[2]);
+		}
+
+		/// <summary>
+		/// Reads the three numbers of the text form "{a, b, c}" (invariant culture), which
+		/// MotionSettings and GripperSettings share.
+		/// </summary>
+		/// <exception cref="FormatException">The text is not in that form.</exception>
+		internal static double[] ParseTriple(string s)
+		{
 			if (s == null)
 			{
 				throw new ArgumentNullException("s");
@@ -105,10 +116,12 @@ namespace Brimerel.Automation.Motion.Framework.MotionPlatforms
 				throw new FormatException(s);
 			}
 
-			return new MotionSettings(
+			return new double[]
+			{
 				double.Parse(parts[0], NumberStyles.Float, CultureInfo.InvariantCulture),
 				double.Parse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture),
-				double.Parse(parts[2], NumberStyles.Float, CultureInfo.InvariantCulture));
+				double.Parse(parts[2], NumberStyles.Float, CultureInfo.InvariantCulture)
+			};
 		}
 
 		/// <summary>Formats these settings as "{velocity, acceleration, jerk}".</summary>
