@@ -189,7 +189,6 @@ namespace Brimerel.Automation.Motion.Devices.JalleVik
             CurrentFaultShutdown = 60,         ///< Drive shut down by a current fault
             PowerDown = 61,         ///< Module powered down
             MotorPowerDown = 62,         ///< Motor power removed
-            Stall = 63,         ///< Motor stalled
             BadAlignMotion = 64,         ///< Shaft did not move as expected
             BadAlignMeasurement = 65,         ///< Inconsistent measurements made
             IllegalStopOn = 66,         ///< Cannot use stopON to stop this cmd
@@ -530,7 +529,6 @@ namespace Brimerel.Automation.Motion.Devices.JalleVik
                 case ModuleErrorCodes.CurrentFaultShutdown: return "Drive shut down by a current fault.";
                 case ModuleErrorCodes.PowerDown: return "Module powered down.";
                 case ModuleErrorCodes.MotorPowerDown: return "Motor power removed.";
-                case ModuleErrorCodes.Stall: return "Motor stalled.";
                 case ModuleErrorCodes.BadAlignMotion: return "The motor failed to move properly during alignment.";
                 case ModuleErrorCodes.BadAlignMeasurement: return "Inconsistent alignment measurements.";
                 case ModuleErrorCodes.IllegalStopOn: return "Command may not be used with StopOn().";

@@ -18,7 +18,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
     private float startupAcceleration = 500.0f;
 
     /// <summary>
-    /// Read by CircularOptimisation.APriori, which only applies it to Rotary or Circular joints
+    /// Read by CircularOptimisation.APriori, which only applies it to Rotational joints
     /// with a nonzero CycleLength.
     /// </summary>
     private bool circularShortcutEnable;

@@ -621,7 +621,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
                     if (m.Config.Enabled && !m.IsPassive)
                     {
                         m.Motor.BrakeReleaseSet(true);
-                        // Limp motors get power but stay in amplifier mode, not run mode.
+                        // Limp motors get power but keep the drive Off; the others go ClosedLoop.
                         m.Motor.DriveModeSet(m.IsLimp ? Thermotor.DriveModeType.Off : Thermotor.DriveModeType.ClosedLoop);
                     }
                 }
@@ -865,7 +865,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
                             break;
 
                         case Thermotor.ModuleErrorCodes.Command:
-                        case Thermotor.ModuleErrorCodes.Stall:
+                        case Thermotor.ModuleErrorCodes.HoldingError:
                             PowerDownMotors(false);
                             break;
 

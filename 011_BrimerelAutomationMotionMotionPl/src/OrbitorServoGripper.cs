@@ -88,7 +88,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
             bool platePresent = false;
             if (CommandState == GripCommandState.Closed)
             {
-                // When the gripper is open or releasing, no plate is ever reported, whatever the
+                // When the gripper is Opened or AtDistance, no plate is ever reported, whatever the
                 // distance.
                 platePresent = (Distance >= settings.ObjectDetectionWidth);
             }
