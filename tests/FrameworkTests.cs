@@ -35,15 +35,8 @@ namespace Brimerel.Tests
 
         private static string CreateMoverRoot()
         {
-            // The framework keeps the first root it reads, so one set by another test is kept.
-            string root = Environment.GetEnvironmentVariable("MOVER_DATABASE_PATH");
-            if (string.IsNullOrEmpty(root))
-            {
-                root = Path.Combine(Path.GetTempPath(), "fwmovers-" + Guid.NewGuid().ToString("N"));
-                Environment.SetEnvironmentVariable("MOVER_DATABASE_PATH", root);
-            }
-            Directory.CreateDirectory(root);
-            return root;
+            NullArm.PrepareRoot();
+            return Paths.LocalMoverRootDirectory;
         }
 
         private void WriteLoc(string section, string body)

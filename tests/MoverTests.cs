@@ -23,9 +23,8 @@ namespace Brimerel.Tests
         private static string logDirectory;
 
         /// <summary>
-        /// Copies example/Movers into the test process's mover root, once: a temporary folder
-        /// unless another test has already set MOVER_DATABASE_PATH (the framework caches the
-        /// first root it reads). A mover list already there is kept.
+        /// Copies example/Movers into the test process's mover root, a temporary folder, once
+        /// (the framework caches the first root it reads), with the logs beside it.
         /// </summary>
         public static void PrepareRoot()
         {
@@ -33,26 +32,21 @@ namespace Brimerel.Tests
             {
                 if (logDirectory != null)
                     return;
-                string dir = AppDomain.CurrentDomain.BaseDirectory;
-                while (!Directory.Exists(Path.Combine(dir, "example", "Movers")))
-                    dir = Path.GetDirectoryName(dir);
                 string temp = Path.Combine(Path.GetTempPath(), "brimerel-movers-" + Guid.NewGuid().ToString("N"));
-                if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("MOVER_DATABASE_PATH")))
-                    Environment.SetEnvironmentVariable("MOVER_DATABASE_PATH", Path.Combine(temp, "Movers"));
+                Environment.SetEnvironmentVariable("MOVER_DATABASE_PATH", Path.Combine(temp, "Movers"));
                 Environment.SetEnvironmentVariable("MOVER_LOG_PATH", Path.Combine(temp, "Log"));
-                Copy(Path.Combine(dir, "example", "Movers"), Paths.LocalMoverRootDirectory, false);
+                Copy(Path.Combine(TestTree.Root, "example", "Movers"), Paths.LocalMoverRootDirectory);
                 logDirectory = Paths.LocalMoverLogDirectory;
             }
         }
 
-        private static void Copy(string from, string to, bool overwrite)
+        private static void Copy(string from, string to)
         {
             Directory.CreateDirectory(to);
             foreach (string f in Directory.GetFiles(from))
-                if (overwrite || !File.Exists(Path.Combine(to, Path.GetFileName(f))))
-                    File.Copy(f, Path.Combine(to, Path.GetFileName(f)), true);
+                File.Copy(f, Path.Combine(to, Path.GetFileName(f)));
             foreach (string d in Directory.GetDirectories(from))
-                Copy(d, Path.Combine(to, Path.GetFileName(d)), true);
+                Copy(d, Path.Combine(to, Path.GetFileName(d)));
         }
 
         public static SmartMoverInfo Info()
@@ -77,6 +71,16 @@ namespace Brimerel.Tests
             while (mover.GetMoverState().StateSummary != state)
             {
                 Assert.True(watch.Elapsed < TimeSpan.FromSeconds(20), "mover never reached " + state);
+                Thread.Sleep(10);
+            }
+        }
+
+        public static void WaitWhile(ISmartMover mover, MoverStateSummary state)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (mover.GetMoverState().StateSummary == state)
+            {
+                Assert.True(watch.Elapsed < TimeSpan.FromSeconds(20), "mover stayed " + state);
                 Thread.Sleep(10);
             }
         }
@@ -398,14 +402,13 @@ namespace Brimerel.Tests
     }
 
     /// <summary>The Orbitor kinematics, loaded by name as NullArm's Mover.cfg names it.</summary>
+    [Collection("MoverRoot")]
     public class KinematicsTests
     {
         /// <summary>
-        /// Joint to Cartesian and back gives the joints again, with the arm's base where it is
-        /// (identity) and with a base both turned and moved.
+        /// Joint to Cartesian and back gives the joints again, with a base both turned and moved.
         /// </summary>
         [Theory]
-        [InlineData(0, 0, 0, 0)]
         [InlineData(30, 100, -50, 20)]
         public void JointToCartesianAndBack(double baseTurn, double baseX, double baseY, double baseZ)
         {

@@ -1,9 +1,9 @@
 using System;
 using System.Diagnostics;
+using System.Threading;
 using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading;
 using System.Xml.Linq;
 using Brimerel.Automation.Motion.Framework;
 using Brimerel.Automation.Motion.Framework.Locations;
@@ -31,13 +31,8 @@ namespace Brimerel.Tests
         /// <param name="calibration">Mover.cal to write; "" removes it, null keeps the example's.</param>
         public OrbitorArm(string platformTypeName = "OrbitorMotionPlatform", string calibration = null)
         {
-            string root = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "stubs", "thermotor_standin.py")))
-            {
-                root = Path.GetDirectoryName(root.TrimEnd('/'));
-            }
             Directory.CreateDirectory(Folder);
-            foreach (string file in Directory.GetFiles(Path.Combine(root, "example", "Movers", "OrbitorArm")))
+            foreach (string file in Directory.GetFiles(Path.Combine(TestTree.Root, "example", "Movers", "OrbitorArm")))
             {
                 File.Copy(file, Path.Combine(Folder, Path.GetFileName(file)));
             }
@@ -54,21 +49,12 @@ namespace Brimerel.Tests
             {
                 File.WriteAllText(Path.Combine(Folder, "Mover.cal"), calibration);
             }
-            if (Environment.GetEnvironmentVariable("MOVER_LOG_PATH") == null)
-            {
-                Environment.SetEnvironmentVariable("MOVER_LOG_PATH", Path.GetTempPath());
-            }
+            NullArm.PrepareRoot();
             if (platformTypeName == "OrbitorMotionPlatform")
             {
                 // The stand-in logs each packet to the file before it replies, so once a command
                 // has finished the file holds every packet it caused.
-                standIn = Process.Start(new ProcessStartInfo("/bin/sh",
-                    $"-c 'exec python3 \"{Path.Combine(root, "stubs", "thermotor_standin.py")}\" \"{config}\" -v 2>\"{PacketLog}\"'")
-                {
-                    UseShellExecute = false,
-                    RedirectStandardOutput = true,
-                });
-                Assert.StartsWith("ready", standIn.StandardOutput.ReadLine() ?? "stand-in did not start");
+                standIn = TestTree.StartStandIn(config, "-v", PacketLog);
             }
             Mover = SmartMoverFactory.CreateMover(new SmartMoverInfo
             {
@@ -77,10 +63,7 @@ namespace Brimerel.Tests
                 // a rooted database path does not need.
                 SystemInfo = new ControlSystemInfo { Name = "Local", SystemType = ControlSystemType.Local },
             });
-            while (Mover.GetMoverState().StateSummary == MoverStateSummary.Initialising)
-            {
-                Thread.Sleep(20);
-            }
+            NullArm.WaitWhile(Mover, MoverStateSummary.Initialising);
         }
 
         public CommandFormatter Commands
@@ -94,11 +77,7 @@ namespace Brimerel.Tests
         public void Run(QueuedCommand command)
         {
             Mover.Enqueue(command);
-            while (command.State != CommandState.Success && command.State != CommandState.Error)
-            {
-                Thread.Sleep(20);
-            }
-            if (command.State == CommandState.Error)
+            if (NullArm.Wait(command) == CommandState.Error)
             {
                 throw Mover.GetErrorState().ErrorException;
             }
@@ -273,13 +252,13 @@ namespace Brimerel.Tests
                 arm.TakePackets();
 
                 arm.Mover.Halt();
-                while (arm.Mover.GetMoverState().StateSummary != MoverStateSummary.Fault)
-                {
-                    Thread.Sleep(20);
-                }
+                NullArm.WaitFor(arm.Mover, MoverStateSummary.Fault);
                 Assert.IsType<HaltException>(arm.Mover.GetErrorState().ErrorException);
-                for (int i = 0; i < 5 && arm.Mover.GetMoverState().StateSummary == MoverStateSummary.Fault; i++)
+                // Halting an idle mover takes two ClearErrors: the first one's Finish meets the halt.
+                Stopwatch watch = Stopwatch.StartNew();
+                while (arm.Mover.GetMoverState().StateSummary == MoverStateSummary.Fault)
                 {
+                    Assert.True(watch.Elapsed < TimeSpan.FromSeconds(20), "mover stayed Fault");
                     arm.Mover.ClearError();
                     Thread.Sleep(100);
                 }

@@ -28,18 +28,7 @@ namespace Brimerel.Tests
                 "<OrbitorMoverConfiguration xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\">" +
                 "<SerialPort>" + port + "</SerialPort><Motors><MotorConfiguration xsi:type=\"OrbitorMotorConfiguration\">" +
                 "<Address>1</Address></MotorConfiguration></Motors></OrbitorMoverConfiguration>");
-            string stubs = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(stubs, "stubs", "thermotor_standin.py")))
-            {
-                stubs = Path.GetDirectoryName(stubs.TrimEnd('/'));
-            }
-            process = Process.Start(new ProcessStartInfo("python3",
-                $"\"{Path.Combine(stubs, "stubs", "thermotor_standin.py")}\" \"{config}\" --no-link {options}")
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-            });
-            Assert.StartsWith("ready", process.StandardOutput.ReadLine() ?? "stand-in did not start");
+            process = TestTree.StartStandIn(config, "--no-link " + options);
             Transport = new Transport(new SerialPort(port));
             Transport.Open();
         }
