@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Brimerel.Automation.Motion.Apps.Support_AG;
@@ -92,7 +91,8 @@ namespace MoverExample
                 sections.AddButtonClicked += (s, e) =>
                 {
                     int n = 1;
-                    while (database.GetSectionInfoList().Any(i => i.Name == "Section" + n))
+                    SectionInfo info;
+                    while (database.TryGetSectionInfo("Section" + n, out info))
                     {
                         n++;
                     }

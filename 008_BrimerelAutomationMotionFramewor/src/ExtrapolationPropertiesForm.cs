@@ -91,19 +91,19 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls
             public string Comment
             {
                 get { return item.Comment; }
-                set { item.Comment = value.Trim(); }
+                set { item.Comment = value; }
             }
 
             public string InputPattern
             {
                 get { return item.InputPattern; }
-                set { item.InputPattern = value.Trim(); }
+                set { item.InputPattern = value; }
             }
 
             public string OutputPattern
             {
                 get { return item.OutputPattern; }
-                set { item.OutputPattern = value.Trim(); }
+                set { item.OutputPattern = value; }
             }
 
             public string MatchesString

@@ -86,13 +86,13 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls
             public string Comment
             {
                 get { return item.Comment; }
-                set { item.Comment = value.Trim(); }
+                set { item.Comment = value; }
             }
 
             public string LocationPattern
             {
                 get { return item.LocationPattern; }
-                set { item.LocationPattern = value.Trim(); }
+                set { item.LocationPattern = value; }
             }
 
             public string MatchesString

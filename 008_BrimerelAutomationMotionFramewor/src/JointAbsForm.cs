@@ -21,16 +21,29 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls
         /// </summary>
         public double Position { get { return position; } }
 
+        // The same conversion MoverJogger subtracts from the entered value: commanded counts
+        // to engineering units.
         public JointAbsForm(int axisNumber, ISmartMover mover, IPlatformConfiguration configuration, CommandFormatter formatter)
+            : this("Move " + configuration.Joints[axisNumber].Name + " Absolute",
+                   configuration.Joints[axisNumber].Name + " position:",
+                   configuration.Joints[axisNumber].Units,
+                   mover.GetMotorState(axisNumber).CommandedPosition * configuration.Motors[axisNumber].EngineeringUnitsPerTurn / configuration.Motors[axisNumber].CountsPerRevolution,
+                   "F3")
+        {
+        }
+
+        /// <summary>
+        /// Lays out the dialog with its title, label and units, opening on the position given in
+        /// the format given. SetAbsForm shares this layout.
+        /// </summary>
+        protected JointAbsForm(string text, string label, string units, double position, string format)
         {
             InitializeComponent();
-            // The same conversion MoverJogger subtracts from the entered value: commanded counts
-            // to engineering units.
-            this.position = mover.GetMotorState(axisNumber).CommandedPosition * configuration.Motors[axisNumber].EngineeringUnitsPerTurn / configuration.Motors[axisNumber].CountsPerRevolution;
-            this.Text = "Move " + configuration.Joints[axisNumber].Name + " Absolute";
-            this.positionLabel.Text = configuration.Joints[axisNumber].Name + " position:";
-            this.unitsLabel.Text = configuration.Joints[axisNumber].Units;
-            this.positionBox.Text = this.position.ToString("F3", CultureInfo.InvariantCulture);
+            this.position = position;
+            this.Text = text;
+            this.positionLabel.Text = label;
+            this.unitsLabel.Text = units;
+            this.positionBox.Text = this.position.ToString(format, CultureInfo.InvariantCulture);
         }
 
         private void okButton_Click(object sender, EventArgs e)

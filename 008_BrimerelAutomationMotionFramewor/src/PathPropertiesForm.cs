@@ -48,6 +48,21 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls
         public bool ItemModified { get { return itemModified; } }
 
         /// <summary>
+        /// Joins a wrapper's record message and the message of each of its properties that has one,
+        /// one a line. The region and settings forms show theirs through it too.
+        /// </summary>
+        internal static string ErrorMessages(IDataErrorInfo wrapper)
+        {
+            string message = wrapper.Error;
+            foreach (PropertyDescriptor property in TypeDescriptor.GetProperties(wrapper))
+            {
+                if (!String.IsNullOrEmpty(wrapper[property.Name]))
+                    message += Environment.NewLine + wrapper[property.Name];
+            }
+            return message;
+        }
+
+        /// <summary>
         /// The database refuses an invalid item, so OK then shows the wrapper's messages and keeps
         /// the form open.
         /// </summary>
@@ -55,13 +70,7 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls
         {
             if (!workingItem.IsValid)
             {
-                string message = wrapper.Error;
-                foreach (PropertyDescriptor property in TypeDescriptor.GetProperties(wrapper))
-                {
-                    if (!String.IsNullOrEmpty(wrapper[property.Name]))
-                        message += Environment.NewLine + wrapper[property.Name];
-                }
-                MessageBox.Show(this, message, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                MessageBox.Show(this, ErrorMessages(wrapper), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 return;
             }
 

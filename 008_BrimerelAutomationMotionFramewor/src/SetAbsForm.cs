@@ -1,10 +1,3 @@
-using System;
-using System.ComponentModel;
-using System.Drawing;
-using System.Globalization;
-
-using System.Windows.Forms;
-
 using Brimerel.Automation.Motion.Framework.MotionPlatforms;
 
 namespace Brimerel.Automation.Motion.Framework.Forms.Controls
@@ -12,120 +5,19 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls
     /// <summary>
     /// Asks for the position, in motor counts, that one motor is to take as its current position
     /// without moving. It opens on the motor's actual position and closes with OK only on a
-    /// number.
+    /// number. Position gives the position entered, in motor counts; the layout is JointAbsForm's.
     /// </summary>
-    public class SetAbsForm : Form
+    public class SetAbsForm : JointAbsForm
     {
-        double position;
-        /// <summary>
-        /// Gets the position entered, in motor counts.
-        /// </summary>
-        public double Position { get { return position; } }
-
+        // SetMotorPosition takes motor counts, as the motor's actual position is kept.
         public SetAbsForm(int axisNumber, ISmartMover mover, IPlatformConfiguration configuration, CommandFormatter formatter)
+            : base("Set " + configuration.Motors[axisNumber].Name + " Position",
+                   configuration.Motors[axisNumber].Name + " position:",
+                   "counts",
+                   mover.GetMotorState(axisNumber).ActualPosition,
+                   "F0")
         {
-            InitializeComponent();
-            // SetMotorPosition takes motor counts, as the motor's actual position is kept.
-            this.position = mover.GetMotorState(axisNumber).ActualPosition;
-            this.Text = "Set " + configuration.Motors[axisNumber].Name + " Position";
-            this.positionLabel.Text = configuration.Motors[axisNumber].Name + " position:";
-            this.unitsLabel.Text = "counts";
-            this.positionBox.Text = this.position.ToString("F0", CultureInfo.InvariantCulture);
-        }
-
-        private void okButton_Click(object sender, EventArgs e)
-        {
-            if (!double.TryParse(this.positionBox.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out this.position))
-            {
-                MessageBox.Show(this, "Enter a number.", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-                return;
-            }
-            this.DialogResult = DialogResult.OK;
-        }
-
-        private IContainer components = null;
-        private Label positionLabel;
-        private TextBox positionBox;
-        private Label unitsLabel;
-        private Button okButton;
-        private Button cancelButton;
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && (components != null))
-            {
-                components.Dispose();
-            }
-            base.Dispose(disposing);
-        }
-
-        private void InitializeComponent()
-        {
-            this.positionLabel = new Label();
-            this.positionBox = new TextBox();
-            this.unitsLabel = new Label();
-            this.okButton = new Button();
-            this.cancelButton = new Button();
-            this.SuspendLayout();
-            // 
-            // positionLabel
-            // 
-            this.positionLabel.AutoSize = true;
-            this.positionLabel.Location = new Point(12, 15);
-            this.positionLabel.Name = "positionLabel";
-            this.positionLabel.TabIndex = 0;
-            // 
-            // positionBox
-            // 
-            this.positionBox.Location = new Point(120, 12);
-            this.positionBox.Name = "positionBox";
-            this.positionBox.Size = new Size(100, 20);
-            this.positionBox.TabIndex = 1;
-            // 
-            // unitsLabel
-            // 
-            this.unitsLabel.AutoSize = true;
-            this.unitsLabel.Location = new Point(226, 15);
-            this.unitsLabel.Name = "unitsLabel";
-            this.unitsLabel.TabIndex = 2;
-            // 
-            // okButton
-            // 
-            this.okButton.Location = new Point(128, 46);
-            this.okButton.Name = "okButton";
-            this.okButton.Size = new Size(72, 24);
-            this.okButton.TabIndex = 3;
-            this.okButton.Text = "&OK";
-            this.okButton.Click += new EventHandler(this.okButton_Click);
-            // 
-            // cancelButton
-            // 
-            this.cancelButton.DialogResult = DialogResult.Cancel;
-            this.cancelButton.Location = new Point(206, 46);
-            this.cancelButton.Name = "cancelButton";
-            this.cancelButton.Size = new Size(72, 24);
-            this.cancelButton.TabIndex = 4;
-            this.cancelButton.Text = "&Cancel";
-            // 
-            // SetAbsForm
-            // 
-            this.AcceptButton = this.okButton;
-            this.AutoScaleDimensions = new SizeF(6F, 13F);
-            this.AutoScaleMode = AutoScaleMode.Font;
-            this.CancelButton = this.cancelButton;
-            this.ClientSize = new Size(290, 82);
-            this.Controls.Add(this.positionLabel);
-            this.Controls.Add(this.positionBox);
-            this.Controls.Add(this.unitsLabel);
-            this.Controls.Add(this.okButton);
-            this.Controls.Add(this.cancelButton);
-            this.FormBorderStyle = FormBorderStyle.FixedDialog;
-            this.MaximizeBox = false;
-            this.MinimizeBox = false;
             this.Name = "SetAbsForm";
-            this.StartPosition = FormStartPosition.CenterParent;
-            this.ResumeLayout(false);
-            this.PerformLayout();
         }
     }
 }

@@ -52,13 +52,7 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls
         {
             if (!workingItem.IsValid)
             {
-                string message = wrapper.Error;
-                foreach (PropertyDescriptor property in TypeDescriptor.GetProperties(wrapper))
-                {
-                    if (!String.IsNullOrEmpty(wrapper[property.Name]))
-                        message += Environment.NewLine + wrapper[property.Name];
-                }
-                MessageBox.Show(this, message, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                MessageBox.Show(this, PathPropertiesForm.ErrorMessages(wrapper), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 return;
             }
 
