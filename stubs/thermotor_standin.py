@@ -14,7 +14,7 @@ never answers.
 Behaviour: a move completes at once; codes 48..66 are the motor's queued commands and a Wait holds
 the queue until a Go with matching flags. StopOn arms the next move to stop where (condition & mask)
 == match, latching StopConditionNotMet (errorOnFinish) or StopConditionMet (errorOnNotFinish). A
-packet repeated at once (a retry, or a broadcast sent twice) is answered again, not redone. Positions, settings, drive mode, brake, user flags,
+packet repeated at once (a retry, or a broadcast sent twice) is answered again, not redone. Positions, settings, drive mode, user flags,
 outputs/inputs, errors and EEPROM are kept per module. Geometry of each motor, with d = +1 or -1 the
 direction of HomeDirection (IndexDirection) times the sign of CountsPerRevolution: the home sensor
 input (bit HomeInput) is active where d_home * x >= 0 (x = shaft position in counts, the sensor edge
@@ -32,7 +32,7 @@ Usage: thermotor_standin.py Mover.cfg [-v] [--no-link] [--plate-width MM]
 It prints "ready <pty>" once listening; SIGTERM or SIGINT removes the link and ends it.
 --bad-checksum/--bad-sequence spoil the first reply from ADDR once (for tests of the framing).
 """
-import argparse, os, pty, select, signal, struct, sys, time, tty
+import argparse, os, pty, select, signal, struct, sys, tty
 import xml.etree.ElementTree as ET
 
 QUEUED = {48: '<H', 49: '<?', 50: '', 51: '<f', 52: '<H', 53: '<?fff', 54: '<i', 55: '<i',
@@ -67,18 +67,17 @@ def sign(v):
 
 
 class Module:
-    """What every Thermotor module answers: identity, settings, keys, serial number, config."""
-    ident, version, defaults, int_keys = 'Thermotor', (2, 7), {}, ()
+    """What every Thermotor module answers: identity, outputs, settings, serial number."""
+    ident, version, defaults = 'Thermotor', (2, 7), {}
 
     def __init__(self, bus, address):
         self.bus, self.address = bus, address
         self.serial = 'SI%03d' % address
-        self.saved = dict(self.defaults)
         self.reset()
 
     def reset(self):
-        self.settings = dict(self.saved)
-        self.key, self.outputs = 0, 0
+        self.settings = dict(self.defaults)
+        self.outputs = 0
 
     def handle(self, msg):
         try:
@@ -95,29 +94,11 @@ class Module:
     def c0(self, a): return text20(self.ident)
     def c1(self, a): return struct.pack('<HH', 14, 13)
     def c2(self, a): return struct.pack('<HH', *self.version) + text20('standin')
-    def c3(self, a): return text20('')
     def c37(self, a): return struct.pack('<H', self.outputs)
 
     def c60(self, a):
         mask, bits = struct.unpack_from('<HH', a)
         self.outputs = (self.outputs & ~mask) | (bits & mask)
-
-    def c80(self, a): self.settings = dict(self.defaults)
-    def c81(self, a): self.settings = dict(self.saved)
-    def c82(self, a): self.saved = dict(self.settings)
-    def c83(self, a): self.reset()
-    def c88(self, a): self.key = 0
-
-    def c89(self, a):
-        keys = sorted(self.settings)
-        if self.key >= len(keys):
-            raise Fail(NO_KEY)
-        self.key += 1
-        return text20(keys[self.key - 1])
-
-    def c90(self, a):
-        self.setting(a)
-        return struct.pack('<?ff', key20(a) in self.int_keys, -1e9, 1e9)
 
     def c91(self, a): return struct.pack('<f', self.setting(a))
 
@@ -126,7 +107,6 @@ class Module:
         self.settings[key20(a)] = struct.unpack_from('<f', a, 20)[0]
 
     def c93(self, a): return text20(self.serial)
-    def c94(self, a): self.serial = key20(a)
 
     def setting(self, a):
         if key20(a) not in self.settings:
@@ -139,7 +119,6 @@ class Motor(Module):
     defaults = {'encoderCountsPerRev': 4000.0, 'driveVoltage': 24.0, 'maxVelocity': 100000.0,
                 'maxAcceleration': 400000.0, 'maxJerk': 4000000.0, 'currentLimit': 5.0,
                 'followingErrorLimit': 1000.0}
-    int_keys = ('encoderCountsPerRev', 'followingErrorLimit')
     eeprom_size = 4096
 
     def __init__(self, bus, address, cpr=4000, home=1, index=1, home_input=None, hard_stop=False):
@@ -155,7 +134,7 @@ class Motor(Module):
     def reset(self):
         Module.reset(self)
         self.flags = self.error = self.drive = self.alignment = self.go = self.completions = 0
-        self.brake, self.watchdog, self.queue, self.stop_on = False, 0.0, [], None
+        self.watchdog, self.queue, self.stop_on = 0.0, [], None
         self.stop_reason, self.index_capture = (0, self.position), None
         self.force = {False: (0.3, 0.5), True: (0.3, 0.5)}
 
@@ -201,7 +180,7 @@ class Motor(Module):
         self.error, self.queue = code, []
 
     def q48(self, method): self.alignment = 2
-    def q49(self, on): self.brake = on
+    def q49(self, on): pass
     def q50(self): self.completions = 0
     def q51(self, seconds): self.completions += 1
     def q52(self, mode): self.drive = mode
@@ -287,8 +266,6 @@ class Motor(Module):
         t = (2 * peak - v0 - v1) / amax + max(0.0, 1 - ramps) / peak
         return struct.pack('<fffff', t, v0, v1, peak, amax)
 
-    def c32(self, a): return struct.pack('<?', self.brake)
-    def c33(self, a): return struct.pack('<H', self.drive)
     def c34(self, a): return struct.pack('<ff', *self.force[struct.unpack_from('<?', a)[0]])
 
     def c35(self, a):
@@ -299,17 +276,12 @@ class Motor(Module):
     def c36(self, a):
         return struct.pack('<ifff', 0, 0.2 if self.drive else 0.0, self.bus.motor_voltage(), 30.0)
 
-    def c38(self, a):
-        tick = int(time.monotonic() * 1000) & 0xFFFFFFFF
-        return struct.pack('<Iii?', tick, self.position, self.commanded, self.error != 0)
-
     def c39(self, a):
         return struct.pack('<??HiiH', not self.queue, self.error != 0, self.completions & 0xFFFF,
                            self.position, self.commanded, self.inputs(self.x))
 
     def c40(self, a): return struct.pack('<Ii', *self.stop_reason)
     def c41(self, a): return struct.pack('<H', self.alignment)
-    def c96(self, a): pass
     def c97(self, a): return struct.pack('<ii', len(self.eeprom), self.ee_pos)
 
     def c98(self, a):
@@ -324,14 +296,6 @@ class Motor(Module):
         if not 0 <= pos <= len(self.eeprom):
             raise Fail(END_OF_MEDIA)
         self.ee_pos = pos
-
-    def c100(self, a):
-        n = struct.unpack_from('<H', a)[0]
-        data = struct.unpack_from('32s', a, 2)[0]
-        if n > 32 or self.ee_pos + n > len(self.eeprom):
-            raise Fail(END_OF_MEDIA)
-        self.eeprom[self.ee_pos:self.ee_pos + n] = data[:n]
-        self.ee_pos += n
 
     def c60(self, a):
         before = self.outputs
@@ -359,14 +323,9 @@ class Gripper(Module):
         self.plate = self.bus.take_plate(True, self.plate, self.distance, self.limits[0])
         self.distance = self.bus.plate_width if self.plate else self.limits[0]
 
-    def c38(self, a): return struct.pack('<Iii?', 0, int(self.distance * 100), int(self.distance * 100), False)
     def c44(self, a): return struct.pack('<??fH', True, True, self.distance, 0)
     def c45(self, a): return struct.pack('<ffHH', self.limits[0], self.limits[1], 0, self.outputs)
     def c46(self, a): return struct.pack('<ff', 30.0, 24.0)
-
-    def c72(self, a):
-        self.limits = struct.unpack_from('<ff', a)
-        self.distance = min(max(self.distance, self.limits[0]), self.limits[1])
 
     def c73(self, a):
         struct.unpack_from('<f', a)
