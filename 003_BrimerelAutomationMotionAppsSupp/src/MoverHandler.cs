@@ -365,6 +365,18 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
         }
 
         /// <summary>
+        /// Cancels the failed sequence. A command that Enqueue refused never reached the queue, so
+        /// the mover is not in recovery and there is nothing to cancel.
+        /// </summary>
+        static private void CancelIfInRecovery(ISmartMover theMover)
+        {
+            if (theMover.GetErrorState().RecoveryLevel > 0)
+            {
+                theMover.Recover(RecoveryMethod.Cancel);
+            }
+        }
+
+        /// <summary>
         /// Loops until the mover is Ready. While motor power is off it asks the operator to restore
         /// it, and it throws UserAbortException on Abort. For any other non-Ready state it just
         /// keeps clearing errors and polling, with no limit.
@@ -553,13 +565,9 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
                 if (recoveryAction == RecoveryAction.RetryFromStart)
                 {
                     Log("User chose to retry from start.");
-                    // A command that Enqueue refused never reached the queue: nothing to cancel.
-                    if (Mover.GetErrorState().RecoveryLevel > 0)
-                    {
-                        Mover.Recover(RecoveryMethod.Cancel);
-                    }
-                    // Waits for the mover to settle after the retry-from-start request before the
-                    // command is regenerated.
+                    CancelIfInRecovery(Mover);
+                    // Waits for the mover to settle after the failed sequence is cancelled before
+                    // the command is regenerated.
                     Finish(Mover);
                     command = null;
                     continue;
@@ -567,7 +575,7 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
                 else if (recoveryAction == RecoveryAction.DirectMoveToSafeThenRetryFromStart)
                 {
                     Log("User chose to execute MoveSafe(STDloc:safe), then retry from start.");
-                    Mover.Recover(RecoveryMethod.Cancel);
+                    CancelIfInRecovery(Mover);
                     Finish(Mover);
                     // The safe-move generator is created once and reused if the operator picks
                     // this option more than once. It runs through MoverExecute itself, so a
@@ -657,11 +665,11 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
                     }
                     else if (numRetries < 3)
                     {
-                        // Reset to Pending so that Finish waits for the recovered run and does not
-                        // see the earlier Error state.
-                        command.State = CommandState.Pending;
                         if (Mover.GetErrorState().RecoveryLevel > 0)
                         {
+                            // Reset to Pending so that Finish waits for the recovered run and does
+                            // not see the earlier Error state.
+                            command.State = CommandState.Pending;
                             Mover.Recover(RecoveryMethod.Retry);
                         }
                         else
@@ -753,15 +761,17 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
             Mover = SmartMoverFactory.CreateMover(moverInfo);
             Formatter = Mover.GetCommandFormatter();
             MoverData = Mover.GetMotionDatabase();
+            lastMoverState = MoverStateSummary.Initialising;
             Mover.StateChanged += Mover_StateChanged;
 
             Log("Waiting for the mover to initialise...");
             OperationInProgress = "Initialising";
-            // The mover reports Off until its main task has started (Off with the power on is not a
-            // reading of its own), then Initialising until it has finished starting.
-            // There is no timeout here.
+            // Until its main task has started the mover reports Off, which is not a reading of its
+            // own. The main task raises StateChanged with Initialising as it starts and again with
+            // the state it settles in once it has finished starting, so an Off is taken only after
+            // StateChanged has brought something other than Initialising. There is no timeout here.
             for (MoverState moverState = Mover.GetMoverState();
-                moverState.StateSummary == MoverStateSummary.Initialising || (moverState.StateSummary == MoverStateSummary.Off && moverState.IsPowered);
+                moverState.StateSummary == MoverStateSummary.Initialising || (moverState.StateSummary == MoverStateSummary.Off && lastMoverState == MoverStateSummary.Initialising);
                 moverState = Mover.GetMoverState())
             {
                 System.Threading.Thread.Sleep(ShortDelay);
@@ -830,10 +840,10 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
                         Log("Aborted by user request.");
                         throw new UserAbortException("Aborted by user request.");
                     }
-                    // The error must be cleared before the retry-from-start request. The enclosing
-                    // for loop then re-reads IsPowered and tries again.
+                    // The error must be cleared before the failed sequence is cancelled. The
+                    // enclosing for loop then re-reads IsPowered and tries again.
                     ClearAllErrors(Mover);
-                    Mover.Recover(RecoveryMethod.Cancel);
+                    CancelIfInRecovery(Mover);
                     Finish(Mover);
                 }
                 catch (Exception exception)
@@ -857,7 +867,7 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
                         throw new UserAbortException("Aborted by user request.", exception);
                     }
                     ClearAllErrors(Mover);
-                    Mover.Recover(RecoveryMethod.Cancel);
+                    CancelIfInRecovery(Mover);
                     Finish(Mover);
                 }
             }
@@ -895,7 +905,7 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
                         throw new UserAbortException("Aborted by user request.");
                     }
                     RestoreToNormalOperation(Mover);
-                    Mover.Recover(RecoveryMethod.Cancel);
+                    CancelIfInRecovery(Mover);
                     Finish(Mover);
                 }
             }
@@ -1102,7 +1112,7 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
                 else
                 {
                     RestoreToNormalOperation(Mover);
-                    Mover.Recover(RecoveryMethod.Cancel);
+                    CancelIfInRecovery(Mover);
                     Finish(Mover);
 
                     // Put back the object if we have it.
