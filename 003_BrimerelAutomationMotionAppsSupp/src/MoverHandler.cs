@@ -761,18 +761,13 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
             Mover = SmartMoverFactory.CreateMover(moverInfo);
             Formatter = Mover.GetCommandFormatter();
             MoverData = Mover.GetMotionDatabase();
-            lastMoverState = MoverStateSummary.Initialising;
             Mover.StateChanged += Mover_StateChanged;
 
             Log("Waiting for the mover to initialise...");
             OperationInProgress = "Initialising";
-            // Until its main task has started the mover reports Off, which is not a reading of its
-            // own. The main task raises StateChanged with Initialising as it starts and again with
-            // the state it settles in once it has finished starting, so an Off is taken only after
-            // StateChanged has brought something other than Initialising. There is no timeout here.
-            for (MoverState moverState = Mover.GetMoverState();
-                moverState.StateSummary == MoverStateSummary.Initialising || (moverState.StateSummary == MoverStateSummary.Off && lastMoverState == MoverStateSummary.Initialising);
-                moverState = Mover.GetMoverState())
+            // The mover reports Initialising until the factory-created instance has finished
+            // starting. There is no timeout here.
+            while (Mover.GetMoverState().StateSummary == MoverStateSummary.Initialising)
             {
                 System.Threading.Thread.Sleep(ShortDelay);
             }

@@ -52,7 +52,8 @@ namespace Brimerel.Automation.Motion.Framework
 			public bool errorsHaveAllCleared;
          public Queue<MoverException> errorQueue = new Queue<MoverException>();
          public CommandQueue commandQueue = new CommandQueue();
-			public MoverStateSummary state;
+			// Initialising from the start, so a client sees it before the main task has run.
+			public MoverStateSummary state = MoverStateSummary.Initialising;
          public Thread mainTaskThread;
          public bool shutdownFlag;
       }
