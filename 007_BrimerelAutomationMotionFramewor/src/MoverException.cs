@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.Serialization;
 
 namespace Brimerel.Automation.Motion.Framework
 {
@@ -10,13 +9,6 @@ namespace Brimerel.Automation.Motion.Framework
 	[Serializable]
 	public class MoverException : Exception
 	{
-		/// <summary>
-		/// Initializes a new instance of MoverException.
-		/// </summary>
-		public MoverException()
-		{
-		}
-
 		/// <summary>
 		/// Initializes a new instance of MoverException.
 		/// </summary>
@@ -31,15 +23,6 @@ namespace Brimerel.Automation.Motion.Framework
 		/// <param name="message">The message that describes the error.</param>
 		/// <param name="inner">The exception that is the cause of the current exception.</param>
 		public MoverException(string message, Exception inner) : base(message, inner)
-		{
-		}
-
-		/// <summary>
-		/// Initializes a new instance of MoverException.
-		/// </summary>
-		/// <param name="info">Contains information about thrown exception.</param>
-		/// <param name="context">Contains contextual information about the source of destination.</param>
-		protected MoverException(SerializationInfo info, StreamingContext context) : base(info, context)
 		{
 		}
 
@@ -72,9 +55,6 @@ namespace Brimerel.Automation.Motion.Framework
 
 		/// <summary>Initializes a new instance of NotReadyException.</summary>
 		public NotReadyException(string message, Exception inner) : base(message, inner) { }
-
-		/// <summary>Initializes a new instance of NotReadyException from serialized data.</summary>
-		protected NotReadyException(SerializationInfo info, StreamingContext context) : base(info, context) { }
 	}
 
 	/// <summary>Motion was stopped by a halt request.</summary>
@@ -86,9 +66,6 @@ namespace Brimerel.Automation.Motion.Framework
 
 		/// <summary>Initializes a new instance of HaltException.</summary>
 		public HaltException(string message, Exception inner) : base(message, inner) { }
-
-		/// <summary>Initializes a new instance of HaltException from serialized data.</summary>
-		protected HaltException(SerializationInfo info, StreamingContext context) : base(info, context) { }
 	}
 
 	/// <summary>The motion platform failed.</summary>
@@ -100,9 +77,6 @@ namespace Brimerel.Automation.Motion.Framework
 
 		/// <summary>Initializes a new instance of MotionPlatformException.</summary>
 		public MotionPlatformException(string message, Exception inner) : base(message, inner) { }
-
-		/// <summary>Initializes a new instance of MotionPlatformException from serialized data.</summary>
-		protected MotionPlatformException(SerializationInfo info, StreamingContext context) : base(info, context) { }
 	}
 
 	/// <summary>The motion platform is already in use.</summary>
@@ -114,9 +88,6 @@ namespace Brimerel.Automation.Motion.Framework
 
 		/// <summary>Initializes a new instance of PlatformInUseException.</summary>
 		public PlatformInUseException(string message, Exception inner) : base(message, inner) { }
-
-		/// <summary>Initializes a new instance of PlatformInUseException from serialized data.</summary>
-		protected PlatformInUseException(SerializationInfo info, StreamingContext context) : base(info, context) { }
 	}
 
 	/// <summary>A motion failed.</summary>
@@ -128,9 +99,6 @@ namespace Brimerel.Automation.Motion.Framework
 
 		/// <summary>Initializes a new instance of MotionException.</summary>
 		public MotionException(string message, Exception inner) : base(message, inner) { }
-
-		/// <summary>Initializes a new instance of MotionException from serialized data.</summary>
-		protected MotionException(SerializationInfo info, StreamingContext context) : base(info, context) { }
 	}
 
 	/// <summary>The hardware reported a fault.</summary>
@@ -142,9 +110,6 @@ namespace Brimerel.Automation.Motion.Framework
 
 		/// <summary>Initializes a new instance of HardwareException.</summary>
 		public HardwareException(string message, Exception inner) : base(message, inner) { }
-
-		/// <summary>Initializes a new instance of HardwareException from serialized data.</summary>
-		protected HardwareException(SerializationInfo info, StreamingContext context) : base(info, context) { }
 	}
 
 	/// <summary>No path could be planned.</summary>
@@ -156,9 +121,6 @@ namespace Brimerel.Automation.Motion.Framework
 
 		/// <summary>Initializes a new instance of PlannerException.</summary>
 		public PlannerException(string message, Exception inner) : base(message, inner) { }
-
-		/// <summary>Initializes a new instance of PlannerException from serialized data.</summary>
-		protected PlannerException(SerializationInfo info, StreamingContext context) : base(info, context) { }
 	}
 
 	/// <summary>The mover is too far from any known location to plan a path.</summary>
@@ -170,9 +132,6 @@ namespace Brimerel.Automation.Motion.Framework
 
 		/// <summary>Initializes a new instance of TooFarAwayException.</summary>
 		public TooFarAwayException(string message, Exception inner) : base(message, inner) { }
-
-		/// <summary>Initializes a new instance of TooFarAwayException from serialized data.</summary>
-		protected TooFarAwayException(SerializationInfo info, StreamingContext context) : base(info, context) { }
 	}
 
 	/// <summary>A position cannot be converted between coordinate systems.</summary>
@@ -184,9 +143,6 @@ namespace Brimerel.Automation.Motion.Framework
 
 		/// <summary>Initializes a new instance of KinematicsException.</summary>
 		public KinematicsException(string message, Exception inner) : base(message, inner) { }
-
-		/// <summary>Initializes a new instance of KinematicsException from serialized data.</summary>
-		protected KinematicsException(SerializationInfo info, StreamingContext context) : base(info, context) { }
 	}
 
 	/// <summary>A command cannot be carried out.</summary>
@@ -198,9 +154,6 @@ namespace Brimerel.Automation.Motion.Framework
 
 		/// <summary>Initializes a new instance of CommandException.</summary>
 		public CommandException(string message, Exception inner) : base(message, inner) { }
-
-		/// <summary>Initializes a new instance of CommandException from serialized data.</summary>
-		protected CommandException(SerializationInfo info, StreamingContext context) : base(info, context) { }
 	}
 
 	/// <summary>No object is in the gripper where one was expected.</summary>
@@ -212,9 +165,6 @@ namespace Brimerel.Automation.Motion.Framework
 
 		/// <summary>Initializes a new instance of MissingObjectInGripperException.</summary>
 		public MissingObjectInGripperException(string message, Exception inner) : base(message, inner) { }
-
-		/// <summary>Initializes a new instance of MissingObjectInGripperException from serialized data.</summary>
-		protected MissingObjectInGripperException(SerializationInfo info, StreamingContext context) : base(info, context) { }
 	}
 
 	/// <summary>An object is in the gripper where none was expected.</summary>
@@ -226,8 +176,5 @@ namespace Brimerel.Automation.Motion.Framework
 
 		/// <summary>Initializes a new instance of UnexpectedObjectInGripperException.</summary>
 		public UnexpectedObjectInGripperException(string message, Exception inner) : base(message, inner) { }
-
-		/// <summary>Initializes a new instance of UnexpectedObjectInGripperException from serialized data.</summary>
-		protected UnexpectedObjectInGripperException(SerializationInfo info, StreamingContext context) : base(info, context) { }
 	}
 }

@@ -38,10 +38,5 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
         {
             return (this.Severity + ":" + this.ItemId + ":" + this.Message).GetHashCode();
         }
-
-        public override string ToString()
-        {
-            return this.Severity + ": " + this.ItemId + ": " + this.Message;
-        }
     }
 }

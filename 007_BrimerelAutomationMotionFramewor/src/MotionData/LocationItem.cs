@@ -376,7 +376,7 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
             clone.needsVerification = needsVerification;
             // The location is copied too, so a change made through the clone's location leaves
             // this item untouched.
-            clone.location = location.DeepClone();
+            clone.location = location == null ? null : location.DeepClone();
         }
 
         #endregion

@@ -159,10 +159,6 @@ namespace Brimerel.Automation.Motion.Framework.MotionPlatforms
 		TruBalance
 	}
 
-}
-
-namespace Brimerel.Automation.Motion.Framework.MotionPlatforms
-{
 	/// <summary>
 	/// A platform gripper: its state and the operations permitted on it.
 	/// </summary>

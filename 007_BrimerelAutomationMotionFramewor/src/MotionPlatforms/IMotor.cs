@@ -115,10 +115,7 @@ namespace Brimerel.Automation.Motion.Framework.MotionPlatforms
 		/// </summary>
 		CanHome=4
 	}
-}
 
-namespace Brimerel.Automation.Motion.Framework.MotionPlatforms
-{
 	/// <summary>
 	/// A platform motor: its state and the operations permitted on it.
 	/// </summary>
