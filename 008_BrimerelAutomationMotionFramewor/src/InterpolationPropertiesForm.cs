@@ -1,6 +1,4 @@
 using System;
-using System.ComponentModel;
-using System.Drawing;
 
 using System.Windows.Forms;
 
@@ -12,60 +10,31 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls
     /// Edits an interpolation rule in a property grid on a deep clone. OK copies the clone's
     /// comment, pattern, match range and stride back to the original.
     /// </summary>
-    public class InterpolationPropertiesForm : Form, IEditItemData
+    public class InterpolationPropertiesForm : ItemPropertiesForm<InterpolationItem>
     {
-        InterpolationItem workingItem;
-
         public InterpolationPropertiesForm(InterpolationItem interpolationToEdit, EventHandler<EventArgs> helpButtonHandler)
+            : base(interpolationToEdit, "Interpolation Properties", helpButtonHandler)
         {
-            InitializeComponent();
-            if (helpButtonHandler != null)
-            {
-                helpButton.Click += new EventHandler(helpButtonHandler);
-                helpButton.Visible = true;
-            }
-            itemToEdit = interpolationToEdit;
-            // The grid writes into this clone, so Cancel leaves the original item untouched.
-            this.workingItem = (InterpolationItem)interpolationToEdit.DeepClone();
             propertyGrid.SelectedObject = new View(this.workingItem);
         }
-
-        InterpolationItem itemToEdit;
-        /// <summary>
-        /// Gets the interpolation to edit.
-        /// </summary>
-        public Item ItemToEdit { get { return itemToEdit; } }
-
-        bool itemModified;
-        /// <summary>
-        /// Gets a value indicating whether the changes were accepted.
-        /// </summary>
-        public bool ItemModified { get { return itemModified; } }
 
         /// <summary>
         /// The database refuses an invalid item, so OK then says what is wrong and keeps the form
         /// open.
         /// </summary>
-        private void okButton_Click(object sender, EventArgs e)
+        protected override bool Accept()
         {
             if (!workingItem.IsValid)
             {
                 MessageBox.Show(this, "Invalid interpolation data: the pattern must be a valid interpolation pattern and the stride at least 1.", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-                return;
+                return false;
             }
 
             itemToEdit.Comment = workingItem.Comment;
             itemToEdit.LocationPattern = workingItem.LocationPattern;
             itemToEdit.Matches = workingItem.Matches;
             itemToEdit.Stride = workingItem.Stride;
-
-            itemModified = true;
-            this.Close();
-        }
-
-        private void cancelButton_Click(object sender, EventArgs e)
-        {
-            this.Close();
+            return true;
         }
 
         /// <summary>
@@ -106,89 +75,6 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls
                 get { return item.Stride; }
                 set { item.Stride = value; }
             }
-        }
-
-        private IContainer components = null;
-        private PropertyGrid propertyGrid;
-        private Button okButton;
-        private Button cancelButton;
-        private Button helpButton;
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && (components != null))
-            {
-                components.Dispose();
-            }
-            base.Dispose(disposing);
-        }
-
-        private void InitializeComponent()
-        {
-            this.propertyGrid = new PropertyGrid();
-            this.okButton = new Button();
-            this.cancelButton = new Button();
-            this.helpButton = new Button();
-            this.SuspendLayout();
-            // 
-            // propertyGrid
-            // 
-            this.propertyGrid.Anchor = ((AnchorStyles)((((AnchorStyles.Top | AnchorStyles.Bottom) | AnchorStyles.Left) | AnchorStyles.Right)));
-            this.propertyGrid.Location = new Point(12, 12);
-            this.propertyGrid.Name = "propertyGrid";
-            this.propertyGrid.PropertySort = PropertySort.NoSort;
-            this.propertyGrid.Size = new Size(370, 250);
-            this.propertyGrid.TabIndex = 0;
-            this.propertyGrid.ToolbarVisible = false;
-            // 
-            // okButton
-            // 
-            this.okButton.Anchor = ((AnchorStyles)((AnchorStyles.Bottom | AnchorStyles.Right)));
-            this.okButton.Location = new Point(232, 274);
-            this.okButton.Name = "okButton";
-            this.okButton.Size = new Size(72, 24);
-            this.okButton.TabIndex = 1;
-            this.okButton.Text = "&OK";
-            this.okButton.Click += new EventHandler(this.okButton_Click);
-            // 
-            // cancelButton
-            // 
-            this.cancelButton.Anchor = ((AnchorStyles)((AnchorStyles.Bottom | AnchorStyles.Right)));
-            this.cancelButton.DialogResult = DialogResult.Cancel;
-            this.cancelButton.Location = new Point(310, 274);
-            this.cancelButton.Name = "cancelButton";
-            this.cancelButton.Size = new Size(72, 24);
-            this.cancelButton.TabIndex = 2;
-            this.cancelButton.Text = "&Cancel";
-            this.cancelButton.Click += new EventHandler(this.cancelButton_Click);
-            // 
-            // helpButton
-            // 
-            this.helpButton.Anchor = ((AnchorStyles)((AnchorStyles.Bottom | AnchorStyles.Left)));
-            this.helpButton.Location = new Point(12, 274);
-            this.helpButton.Name = "helpButton";
-            this.helpButton.Size = new Size(72, 24);
-            this.helpButton.TabIndex = 3;
-            this.helpButton.TabStop = false;
-            this.helpButton.Text = "Help";
-            this.helpButton.UseVisualStyleBackColor = true;
-            this.helpButton.Visible = false;
-            // 
-            // InterpolationPropertiesForm
-            // 
-            this.AutoScaleDimensions = new SizeF(6F, 13F);
-            this.AutoScaleMode = AutoScaleMode.Font;
-            this.CancelButton = this.cancelButton;
-            this.ClientSize = new Size(394, 310);
-            this.Controls.Add(this.helpButton);
-            this.Controls.Add(this.cancelButton);
-            this.Controls.Add(this.okButton);
-            this.Controls.Add(this.propertyGrid);
-            this.MinimumSize = new Size(300, 250);
-            this.Name = "InterpolationPropertiesForm";
-            this.StartPosition = FormStartPosition.CenterParent;
-            this.Text = "Interpolation Properties";
-            this.ResumeLayout(false);
         }
     }
 }
