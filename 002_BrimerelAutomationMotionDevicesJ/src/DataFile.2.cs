@@ -69,11 +69,21 @@ namespace Brimerel.Automation.Motion.Devices.JalleVik
             this.name = name;
 
             int length = (int)fs.Length;
+            fs.Position = 0;
 
             this.data = new byte[length];
 
             // copy data from file to internal array
-            fs.Read(this.data, 0, length);
+            int offset = 0;
+            while (offset < length)
+            {
+                int read = fs.Read(this.data, offset, length - offset);
+                if (read <= 0)
+                {
+                    break;
+                }
+                offset += read;
+            }
         }
 
         public DataFile(string name, byte[] data)
