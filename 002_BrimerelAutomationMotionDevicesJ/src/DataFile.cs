@@ -60,7 +60,13 @@ namespace Brimerel.Automation.Motion.Devices.JalleVik
             this.name = name;
             int length = (int)fs.Length;
             data = new byte[length];
-            fs.Read(data, 0, length);
+            fs.Position = 0;
+            int offset = 0;
+            int read;
+            while (offset < length && (read = fs.Read(data, offset, length - offset)) > 0)
+            {
+                offset += read;
+            }
         }
 
         /// <summary>
