@@ -1087,8 +1087,8 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
         /// <summary>
         /// Makes up to three transfer attempts. After a failure the mover is restored and reset. If
         /// the gripper still holds the object, the remaining attempts become a put to the
-        /// destination instead of the whole transfer. When all three fail the method returns
-        /// without throwing, so the caller sees no failure.
+        /// destination instead of the whole transfer. When all three fail the method throws
+        /// UserAbortException.
         /// </summary>
         public void TransferWithOffsetNew(string source, double sourceVerticalOffset, string destination, double destinationVerticalOffset)
         {
@@ -1119,7 +1119,9 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
 
                 }
             }
+            Log("   ...given up after three attempts.");
             OperationInProgress = "Idle";
+            throw new UserAbortException("Aborted after third try.");
         }
 
         #endregion // Mover Commands
