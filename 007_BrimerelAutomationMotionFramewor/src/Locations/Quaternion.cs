@@ -505,7 +505,7 @@ namespace Brimerel.Automation.Motion.Framework.Locations
                 cosHalf = qr.w;
             }
             // No rotation separates the two, so every t yields q0.
-            if(qr.w >= 1.0 || axis.LengthSquared == 0.0)
+            if(cosHalf >= 1.0 || axis.LengthSquared == 0.0)
             {
                 return q0;
             }
