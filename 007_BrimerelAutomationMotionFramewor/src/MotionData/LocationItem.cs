@@ -176,9 +176,9 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
                             motor[i++] = XmlConvert.ToDouble(p);
                         }
                         motor.Valid = true;
-                        // Motor locations always load with OffsetInvariant false, whatever the
-                        // nooffset attribute says, and their radii are not read.
-                        motor.OffsetInvariant = false;
+                        // Motor locations take OffsetInvariant from the nooffset attribute, and
+                        // their radii are not read.
+                        motor.OffsetInvariant = noOffset;
 
                         location = motor;
                         break;
