@@ -250,8 +250,8 @@ namespace Brimerel.Automation.Motion.Framework.MotionData {
                             setting = this.Section.Name + ":" + setting;
                         }
                         SettingsItem settingsItem = database.GetItem(setting) as SettingsItem;
-                        // Here an invalid settings item also falls back to the default, while the
-                        // plain form below falls back only when the item is missing.
+                        // Here, as in the plain form below, an invalid settings item also falls
+                        // back to the default.
                         if (settingsItem == null || !settingsItem.IsValid) {
                             settingsItem = new SettingsItem();
                             settingsItem.Settings = new MotionSettings(0.01, 0.01, 1.0);
@@ -299,7 +299,7 @@ namespace Brimerel.Automation.Motion.Framework.MotionData {
                         setting = this.Section.Name + ":" + setting;
                     }
                     SettingsItem settingsItem = database.GetItem(setting) as SettingsItem;
-                    if (settingsItem == null) {
+                    if (settingsItem == null || !settingsItem.IsValid) {
                         database.AddPlannerDiagnostic(DiagnosticSeverity.Warning, this.FullName,
                             string.Format(CultureInfo.InvariantCulture,
                                 "Settings '{0}' in path not found or not valid.", setting));
