@@ -189,17 +189,29 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
 				{
 					saveState.Add(kvp.Value);
 				}
+
+				this.Modified = false;
 			}
 
-			// FileMode.Create replaces any existing file. If writing throws, Modified stays true
-			// and a later Flush tries again.
-			using (FileStream fs = new FileStream(this.StateFileName, FileMode.Create, FileAccess.ReadWrite))
+			// FileMode.Create replaces any existing file. If writing throws, Modified is set true
+			// again and a later Flush tries again.
+			try
 			{
-				XmlSerializer ser = new XmlSerializer(saveState.GetType());
-				ser.Serialize(fs, saveState);
+				using (FileStream fs = new FileStream(this.StateFileName, FileMode.Create, FileAccess.ReadWrite))
+				{
+					XmlSerializer ser = new XmlSerializer(saveState.GetType());
+					ser.Serialize(fs, saveState);
+				}
 			}
+			catch
+			{
+				lock (this.stateLock)
+				{
+					this.Modified = true;
+				}
 
-			this.Modified = false;
+				throw;
+			}
 		}
 
 		/// <summary>
