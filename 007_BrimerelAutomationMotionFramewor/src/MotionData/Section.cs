@@ -741,9 +741,9 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
 		    continue;
 		    }
 
-		// Unlike Interpolate, this does not check Location for null, and it needs Database.Planner
-		// to be set.
-		if (locItem.Location.Valid && this.Database.Planner.LocationIsValid(locItem.Location))
+		// Like Interpolate, this skips items without a Location; without a Database.Planner no
+		// nodes are constructed.
+		if (locItem.Location != null && locItem.Location.Valid && this.Database.Planner != null && this.Database.Planner.LocationIsValid(locItem.Location))
 		    {
 		    NamedLocation namedLocation = new NamedLocation(locItem.FullName, locItem.Location);
 		    LocationGraphNode locationNode = new LocationGraphNode(namedLocation, database);
