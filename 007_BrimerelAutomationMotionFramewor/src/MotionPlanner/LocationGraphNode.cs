@@ -426,17 +426,17 @@ namespace Brimerel.Automation.Motion.Framework.MotionPlanner
                 LocationGraphNode current = found;
                 // The path is walked back from the destination through the parent links. Each step
                 // records the settings of the link between the node and its parent, looked up in
-                // the node's own neighbour list.
+                // the parent's neighbour list.
                 while (current != src)
                 {
                     try
                     {
                         points.Add(current);
-                        // The lookup assumes a reverse link exists. If the parent is not among
-                        // this node's neighbours, IndexOf returns -1, the indexer throws, and this
-                        // is reported as a path-generation error.
-                        motionsettings.Add(current.Settings[current.Neighbors.IndexOf(current.Parent)]);
-                        lines.Add(current.StraightLines[current.Neighbors.IndexOf(current.Parent)]);
+                        // The lookup uses the forward link from the parent to this node. If this
+                        // node is not among the parent's neighbours, IndexOf returns -1, the indexer
+                        // throws, and this is reported as a path-generation error.
+                        motionsettings.Add(current.Parent.Settings[current.Parent.Neighbors.IndexOf(current)]);
+                        lines.Add(current.Parent.StraightLines[current.Parent.Neighbors.IndexOf(current)]);
                         current = current.Parent;
                     }
                     catch
