@@ -782,6 +782,8 @@ namespace Brimerel.Automation.Motion.Framework.MotionPlatforms
           platformMutex.Close();
           platformMutex = null;
         }
+
+        StopLogging();
       }
     }
 
