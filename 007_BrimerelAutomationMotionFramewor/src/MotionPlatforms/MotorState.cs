@@ -158,6 +158,7 @@ namespace Brimerel.Automation.Motion.Framework.MotionPlatforms
         /// </summary>
         public MotorState()
         {
+            this.calibrationData = new Collection<double>();
         }
 
         /// <summary>
