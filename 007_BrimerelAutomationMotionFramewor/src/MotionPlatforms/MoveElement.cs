@@ -142,8 +142,13 @@ namespace Brimerel.Automation.Motion.Framework.MotionPlatforms
     {
       // This XORs the same five fields that == compares, so elements that are equal get equal hash
       // codes.
-      return name.GetHashCode() ^ location.GetHashCode() ^ settings.GetHashCode() ^ offsetTransform.GetHashCode()
-             ^ originatingCommand.GetHashCode();
+      return HashOf(name) ^ HashOf(location) ^ HashOf(settings) ^ HashOf(offsetTransform)
+             ^ HashOf(originatingCommand);
+    }
+
+    private static int HashOf(object o)
+    {
+      return o == null ? 0 : o.GetHashCode();
     }
 
     /// <inheritdoc/>
