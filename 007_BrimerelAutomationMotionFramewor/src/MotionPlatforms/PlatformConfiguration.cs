@@ -441,8 +441,11 @@ namespace Brimerel.Automation.Motion.Framework.MotionPlatforms {
 		[ExpertSetting]
 		public GripperSettings DefaultGripperSettings {
 			get {
-				// This forwards to Gripper, which the constructor leaves null. Both accessors need
-				// Gripper assigned first; otherwise they throw NullReferenceException.
+				// This forwards to Gripper, which the constructor leaves null. The getter reads
+				// empty settings until Gripper is assigned; the setter needs Gripper assigned first.
+				if (this.Gripper == null) {
+					return new GripperSettings();
+				}
 				return this.Gripper.DefaultGripperSettings;
 			}
 			set {
