@@ -162,6 +162,8 @@ namespace Brimerel.Automation.Motion.Framework
                 throw new System.FormatException(Resources.deserializationFailed); 
             }
 
+            errorException = null;
+            errorExceptionCarrier = null;
             if (tokens.Length == 6) {
                  // Reads the XML from the same reader, directly after the header line.
                  errorExceptionCarrier = (ExceptionCarrier) exceptionCarrierSerializer.Deserialize(reader); 
