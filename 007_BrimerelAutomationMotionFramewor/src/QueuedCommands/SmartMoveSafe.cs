@@ -129,8 +129,8 @@ namespace Brimerel.Automation.Motion.Framework.QueuedCommands
                     }
                 }
 
-                // If nothing valid is found in the section, the default section's "safe" is used
-                // even if its location is invalid. Only a missing item throws.
+                // If nothing valid is found in the section, the default section's "safe" is used.
+                // A missing or invalid item throws.
                 if (l == null || !l.Location.Valid)
                 {
                     // fall back to 'safe' in default section
@@ -139,7 +139,7 @@ namespace Brimerel.Automation.Motion.Framework.QueuedCommands
                     l = db.GetItem(string.Concat(sectionName, ":", itemName), ItemType.Location) as LocationItem;
                 }
 
-                if (l == null)
+                if (l == null || !l.Location.Valid)
                 {
                     throw new PlannerException(Resources.unknownDestinationLocation);
                 }
