@@ -385,6 +385,7 @@ namespace Brimerel.Automation.Motion.Framework
 			category = Brimerel.Automation.Motion.Framework.MotionPlatforms.MoverCategory.Mover;
 			iconName = "Generic";
 			maintenanceUtilityName = "";
+			relativeDatabasePath = "";
 			connectionString = "";
 			startupSets = new Collection<string>();
 			emptyNest = "";
