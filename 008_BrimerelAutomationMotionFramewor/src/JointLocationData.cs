@@ -101,6 +101,13 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls
             // Does nothing until both Mover and LocationToEdit are set, so they can be assigned in
             // either order.
             if (_locationToEdit == null || _mover == null) return;
+            for (int c = this.tableLayoutPanel1.Controls.Count - 1; c >= 0; c--)
+            {
+                Control old = this.tableLayoutPanel1.Controls[c];
+                Font oldFont = old.Font;
+                old.Dispose();
+                if (!ReferenceEquals(oldFont, this.tableLayoutPanel1.Font)) oldFont.Dispose();
+            }
             this.tableLayoutPanel1.Controls.Clear();
 
             this.tableLayoutPanel1.ColumnCount = 5;
