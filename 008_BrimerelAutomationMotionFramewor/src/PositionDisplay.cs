@@ -25,7 +25,7 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls
       /// <value>The title above the position display</value>
       [DefaultValue("Position")]
       [Browsable(true)]
-      [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+      [DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
       [Description("This property sets the title displayed at the top of the control.")]
       [Category("Appearance")]
       public string Title
@@ -46,7 +46,7 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls
       /// <remarks>Set the configuration with <see cref="MoverConfiguration"/> before setting this value.</remarks>
       /// <exception cref="ArgumentOutOfRangeException"><b>Set</b> operation: tool coordinates cannot be displayed.</exception>
       /// <value>Coordinate system to display</value>
-      [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+      [DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
       [Browsable(true)]
       [DefaultValue(Coordinates.Joint)]
       [Description("This property sets the coordinate system to display.")]
@@ -124,6 +124,7 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls
             }
             else
             {
+               coordinatesDrawn = false;
                CartesianMode.Enabled = true;
                JointMode.Enabled = true;
                MotorMode.Enabled = true;
