@@ -55,7 +55,7 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls
         Browsable(true),
         Description("This property sets the title displayed at the top of the control."),
         DefaultValue("Devices")]
-        [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
         /// <summary>
         /// The title displayed at the top of the control. Defaults to Devices.
         /// </summary>
@@ -297,6 +297,8 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls
                 // When reading fails, the list is emptied so it never shows a partial set, and the
                 // exception is passed on to the caller.
                 dbView.Items.Clear();
+                dbView.EndUpdate();
+                ReportDBModifiedState();
                 throw;
             }
 
