@@ -178,8 +178,8 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor.Motion
 			//match the velocity profiles of the plane and line segments and then check blend feasibility
 			for (i = 0; i < p.Count - 1; i++)
 			{
-				// Two adjacent blends share a boundary velocity; averaging their start velocities
-				// on moving axes keeps both ends equal.
+				// Two adjacent blends share a boundary velocity; averaging the first's end and the
+				// second's start velocities on moving axes keeps both ends equal.
 				if (p[i] is BlendSegment && p[i + 1] is BlendSegment)
 				{
 					BlendSegment a = (BlendSegment)p[i];
@@ -188,9 +188,9 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor.Motion
 					{
 						if (a.EndVelocity[j] != 0)
 						{
-							double avg = (a.StartVelocity[j] + b2.StartVelocity[j]) / 2.0d;
+							double avg = (a.EndVelocity[j] + b2.StartVelocity[j]) / 2.0d;
 							a.EndVelocity[j] = avg;
-							b2.EndVelocity[j] = avg;
+							b2.StartVelocity[j] = avg;
 						}
 					}
 				}
@@ -396,9 +396,10 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor.Motion
 				// Scan each axis for mismatch greater than threshold
 				for (int j = 0; j < Motors.Count; j++)
 				{
-					// Assumes every motor here is an OrbitorMotor; a null result throws when
-					// MaxVelocity is read.
+					// Ignore the pseudo-axis, which is not an OrbitorMotor.
 					OrbitorMotor m = Motors[j] as OrbitorMotor;
+					if (m == null)
+						continue;
 					double delta = Math.Abs((vel[j] - nextVel[j]) / m.MaxVelocity);
 
 					// Keep the highest mismatch detected
