@@ -99,15 +99,15 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor.Motion
                     endSum += desiredRevolutions * desiredRevolutions;
                 }
             }
-            // This compares squared normalised speeds, so the faster end is cut to the slower
-            // one's magnitude. For example, startSum 4 and endSum 1 give startScale = sqrt(1/4) =
+            // This compares squared normalised speeds, so when both ends move the faster end is cut
+            // to the slower one's magnitude. For example, startSum 4 and endSum 1 give startScale = sqrt(1/4) =
             // 0.5, which halves the start speed.
-            if (endSum < startSum)
+            if (endSum < startSum && endSum > 0.0)
             {
                 // reduce start velocity to match end
                 startScale = Math.Sqrt(endSum / startSum);
             }
-            else if (endSum > startSum)
+            else if (endSum > startSum && startSum > 0.0)
             {
                 // reduce end velocity to match start
                 endScale = Math.Sqrt(startSum / endSum);
@@ -143,9 +143,9 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor.Motion
                     }
                 }
                 // The duration is path length over start speed, both as root sums of squares
-                // across axes. If every active axis has zero start velocity, startSumOfSquares is
-                // 0 and this division gives infinity or NaN.
-                Duration = Math.Sqrt(durationSumOfSquares / startSumOfSquares);
+                // across axes. If every active axis has zero start velocity, the end speed is used
+                // instead.
+                Duration = Math.Sqrt(durationSumOfSquares / (startSumOfSquares > 0.0 ? startSumOfSquares : endSumOfSquares));
 
                 double accelScale = 1.0;
                 for (int i = 0; i < Planner.Motors.Count; ++i)
