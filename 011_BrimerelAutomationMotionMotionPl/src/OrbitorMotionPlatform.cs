@@ -1911,11 +1911,12 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
 
                 foreach (MoveElement element in elementList)
                 {
-                    // The abort is checked between elements. Throwing here leaves the realtime
-                    // nesting raised until a Terminate.
+                    // The abort is checked between elements. The realtime sequence is terminated
+                    // before throwing.
                     if (AbortFlag)
                     {
                         AbortFlag = false;
+                        TerminateRealtimeSequence();
 
                         throw new HaltException(Resources.HaltCommandReceived);
                     }
