@@ -119,12 +119,12 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls {
                 }
             } catch {
                 this.MotionDBTree.Nodes.Clear();
+                this.MotionDBTree.EndUpdate();
+                this.ReportDBModifiedState();
                 throw;
             }
             this.restoreExpanded();
 
-            // If an exception escaped above, EndUpdate is never reached and the tree stays in
-            // update mode.
             this.MotionDBTree.EndUpdate();
             this.ReportDBModifiedState();
         }
