@@ -39,7 +39,7 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls {
         [Category("Appearance")]
         [DefaultValue("Motion Database")]
         [Browsable(true)]
-        [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
         [Description("This property sets the title displayed at the top of the control.")]
         public string Title {
             get { return this.MotionDBGroup.Text; }

@@ -225,7 +225,7 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls
             }
         }
 
-        [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
         [Category("Motion")]
         [Browsable(true)]
         [Description("This property sets which coordinate system the mover will be jogged in.")]
@@ -369,7 +369,7 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls
         }
 
         [Browsable(true)]
-        [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
         [Category("Appearance")]
         [DefaultValue("Jog")]
         [Description("This property sets the title displayed at the top of the control.")]
