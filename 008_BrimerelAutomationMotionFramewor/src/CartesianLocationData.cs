@@ -135,6 +135,13 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls
             if (locationToEdit != null && mover != null)
             {
                 // This removes the designer-built controls as well as any earlier rows.
+                for (int c = tableLayoutPanel1.Controls.Count - 1; c >= 0; c--)
+                {
+                    Control old = tableLayoutPanel1.Controls[c];
+                    System.Drawing.Font oldFont = old.Font;
+                    old.Dispose();
+                    if (!ReferenceEquals(oldFont, tableLayoutPanel1.Font)) oldFont.Dispose();
+                }
                 tableLayoutPanel1.Controls.Clear();
                 // Three columns (label, text box, units) replace the designer's five. Controls
                 // added without a cell position flow left to right, so every row must add exactly
