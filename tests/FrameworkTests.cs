@@ -125,6 +125,7 @@ namespace Brimerel.Tests
             db.UpdateItem(p1);
             db.CreateSection("Tools");
             db.CreateItem(new LocationItem(new JointLocation { Axis0 = 7, Valid = true }) { Name = "t1", SectionName = "Tools" });
+            db.CreateItem(new LocationItem(new MotorLocation { Axis0 = 5, Valid = true, OffsetInvariant = true }) { Name = "m1", SectionName = "Tools" });
             Assert.Throws<SectionAlreadyExistsException>(() => db.CreateSection("Arm"));
             Assert.Throws<ItemAlreadyExistsException>(() => db.CreateItem(new LocationItem(new JointLocation { Valid = true }) { Name = "t1", SectionName = "Tools" }));
             db.RenameSection("Tools", "Gear");
@@ -142,6 +143,7 @@ namespace Brimerel.Tests
             Assert.Throws<SectionNotFoundException>(() => back.GetItemNames("Tools"));
             Assert.Equal(new Vector3(1, 2, 3), Position(back, "Arm:p9"));
             Assert.Equal(7, Joints(back, "Gear:t1")[0]);
+            Assert.True(((LocationItem)back.GetItem("Gear:m1", ItemType.Location)).Location.OffsetInvariant);
             Assert.Equal(0.3, ((SettingsItem)back.GetItem("Arm:slow", ItemType.Speed)).Settings.Acceleration);
             Assert.Equal("deck", back.GetSectionInfoList().Single(i => i.Name == "Arm").Comment);
             Assert.True(back.GetSectionInfo("Gear").Enabled);
