@@ -16,7 +16,7 @@ namespace MoverExample
     /// client does: a method takes as many following arguments as it has parameters, a property
     /// is read by its name and written as <c>Name=value</c>. AddLogListener and RemoveLogListener
     /// take the host's own console listener. <c>MoverExample.exe &lt;mover&gt; window</c> shows the
-    /// mover in the 008 controls instead.
+    /// mover in the Framework.Forms.Controls controls instead.
     /// </summary>
     internal static class Program
     {

@@ -3,13 +3,13 @@
 part of the project.
 
 It opens a pseudo-terminal, links its slave at the path that a Mover.cfg's <SerialPort> names, and
-answers the Thermotor protocol v1.1 framing of 006 Transport.cs (SmartSwitch 50/54/53 bytes, sync,
-sequence, checksum; addresses >= 128 are broadcast and get no reply) for the modules that Mover.cfg
-lists: each motor's <Address> (Thermotor motor module, 002 Thermotor.cs), the <Gripper>'s <Address>
-(servo gripper, 004 ThermotorGripper.cs, or a Thermotor I/O module for an I/O gripper), the MoverLink
-power module at 32 (005 ThermotorLink.cs) unless --no-link, and address 0, which the first motor
-answers when no module sits there (it holds the factory Mover.cal in its EEPROM). Any other address
-never answers.
+answers the Thermotor protocol v1.1 framing of Devices.ZenteNix Transport.cs (SmartSwitch 50/54/53
+bytes, sync, sequence, checksum; addresses >= 128 are broadcast and get no reply) for the modules
+that Mover.cfg lists: each motor's <Address> (Thermotor motor module, Devices.JalleVik
+Thermotor.cs), the <Gripper>'s <Address> (servo gripper, Devices.ZenvaRen ThermotorGripper.cs, or a
+Thermotor I/O module for an I/O gripper), the MoverLink power module at 32 (Devices.NorvoFen
+ThermotorLink.cs) unless --no-link, and address 0, which the first motor answers when no module
+sits there (it holds the factory Mover.cal in its EEPROM). Any other address never answers.
 
 Behaviour: a move completes at once; codes 48..66 are the motor's queued commands and a Wait holds
 the queue until a Go with matching flags. StopOn arms the next move to stop where (condition & mask)

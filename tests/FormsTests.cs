@@ -20,9 +20,9 @@ using Xunit;
 namespace Brimerel.Tests
 {
     /// <summary>
-    /// The 008 controls on a shown form, driven through their own menu and button handlers: the
-    /// editors on a database the test writes to a temporary folder (jobs 14, 15, 18), the jogger
-    /// and the position display on the NullArm mover (jobs 16, 17).
+    /// The Framework.Forms.Controls controls on a shown form, driven through their own menu and
+    /// button handlers: the editors on a database the test writes to a temporary folder, the jogger
+    /// and the position display on the NullArm mover.
     /// </summary>
     [Collection("MoverRoot")]
     public class FormsTests
