@@ -189,7 +189,7 @@ namespace Brimerel.Tests
             Application.DoEvents();
         }
 
-        // Job 14: the section and item menus of MotionDBEditor change the database.
+        // The section and item menus of MotionDBEditor change the database.
         [Fact]
         public void MotionDBEditorMenusEditTheDatabase()
         {
@@ -252,7 +252,7 @@ namespace Brimerel.Tests
             });
         }
 
-        // Job 14: each item type's property form opens on the item, edits it and saves it back.
+        // Each item type's property form opens on the item, edits it and saves it back.
         [Theory]
         [InlineData("speeds", "slow", "Velocity", 40)]
         [InlineData("paths", "toReader", "CapsuleRadius", 2.5)]
@@ -290,7 +290,7 @@ namespace Brimerel.Tests
             });
         }
 
-        // Job 14: names that break the section or item name rule are refused with a message.
+        // Names that break the section or item name rule are refused with a message.
         [Theory]
         [InlineData("SectionNew_Click", "Deck", "1bad", "Invalid section name")]
         [InlineData("NewItem_Click", "Deck/speeds", "a b", "Invalid item name")]
@@ -326,7 +326,7 @@ namespace Brimerel.Tests
             });
         }
 
-        // Job 15: SimplifiedDBEditor selects, adds (through its host), renames and deletes sections.
+        // SimplifiedDBEditor selects, adds (through its host), renames and deletes sections.
         [Fact]
         public void SimplifiedDBEditorSelectsAddsRenamesAndDeletesSections()
         {
@@ -370,7 +370,7 @@ namespace Brimerel.Tests
             });
         }
 
-        // Job 18: LocationPropertiesForm edits a location's comment and value; OK hands it back.
+        // LocationPropertiesForm edits a location's comment and value; OK hands it back.
         [Fact]
         public void LocationPropertiesFormEditsALocation()
         {
@@ -398,7 +398,7 @@ namespace Brimerel.Tests
             });
         }
 
-        // Job 18: Cancel leaves the database's location as it was, the never-offset flag included.
+        // Cancel leaves the database's location as it was, the never-offset flag included.
         [Fact]
         public void LocationPropertiesFormCancelChangesNothing()
         {
@@ -449,7 +449,7 @@ namespace Brimerel.Tests
             Get<Button>(jogger, button).PerformClick();
         }
 
-        // Job 16: MoverJogger jogs in joint, Cartesian and tool coordinates, and its axis menu
+        // MoverJogger jogs in joint, Cartesian and tool coordinates, and its axis menu
         // limps, homes, moves absolute, sets and zeroes the motor.
         [Fact]
         public void MoverJoggerJogsAndItsAxisMenuCommandsTheMotor()
@@ -521,7 +521,7 @@ namespace Brimerel.Tests
             return Enumerable.Range(0, panel.RowCount).Select(r => panel.GetControlFromPosition(column, r)).Where(c => c.Visible).Select(c => c.Text).ToArray();
         }
 
-        // Job 17: PositionDisplay shows the position in motor, joint and Cartesian coordinates and
+        // PositionDisplay shows the position in motor, joint and Cartesian coordinates and
         // follows a move.
         [Fact]
         public void PositionDisplayShowsMotorJointAndCartesianCoordinates()

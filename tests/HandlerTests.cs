@@ -11,7 +11,7 @@ using Xunit;
 namespace Brimerel.Tests
 {
     /// <summary>
-    /// Job 13: MoverHandler on the NullArm mover, called as its client calls it: MoverName,
+    /// MoverHandler on the NullArm mover, called as its client calls it: MoverName,
     /// PrepareMover, the IMoverHandler_AG calls, Shutdown. Each test prepares the mover afresh.
     /// </summary>
     [Collection("MoverRoot")]
