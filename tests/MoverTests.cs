@@ -133,7 +133,7 @@ namespace Brimerel.Tests
     }
 
     /// <summary>
-    /// The mover jobs on the NullArm mover: each test creates the mover from the mover list and
+    /// The NullArm mover: each test creates the mover from the mover list and
     /// shuts it down again (one mover at a time, as its named lock allows).
     /// </summary>
     [Collection("MoverRoot")]
