@@ -511,11 +511,11 @@ namespace Brimerel.Automation.Motion.Framework.Locations
             }
             axis.Normalize(); // needed to encure w will be cos(angle/2)
             double angle = 2.0 * Math.Acos(cosHalf);
-            double cosAngleOverScalped = Math.Cos(t * angle / 2);
-            double sinAngleOberScaled = Math.Sin( t * angle / 2);
+            double cosScaledHalfAngle = Math.Cos(t * angle / 2);
+            double sinScaledHalfAngle = Math.Sin( t * angle / 2);
             // q0 times a rotation of t * angle about the same axis. t outside [0,1] extrapolates.
             // Example: identity to 90 degrees about Z at t = 0.5 gives (0, 0, 0.3827, 0.9239).
-            return q0 * new Quaternion(sinAngleOberScaled * axis.X, sinAngleOberScaled * axis.Y, sinAngleOberScaled * axis.Z, cosAngleOverScalped);
+            return q0 * new Quaternion(sinScaledHalfAngle * axis.X, sinScaledHalfAngle * axis.Y, sinScaledHalfAngle * axis.Z, cosScaledHalfAngle);
         }
 
         /// <summary>
