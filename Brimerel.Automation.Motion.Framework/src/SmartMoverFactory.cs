@@ -154,25 +154,25 @@ namespace Brimerel.Automation.Motion.Framework
             // motion platform and configuration types (assemblies, namespaces, class).
             PlatformConfiguration.ExtractTypeNames(
                 configFileName,
-                out string configurationAssemblyName,
-                out string configurationTypeNamespace,
-                out string configurationTypeName,
-                out string motionPlatformAssemblyName,
-                out string motionPlatformTypeNamespace,
-                out string motionPlatformTypeName);
+                out string moverModuleName,
+                out string moverTypeName,
+                out string databaseModuleName,
+                out string databaseTypeName,
+                out string platformModuleName,
+                out string platformTypeName);
 
             // Figure out the full URN of the PlatformConfiguration object.
             // We can safely assume the object is derived from PlatformConfiguration.
             // Although the type was gotten from reflection, we can be sure the file
             // is not corrupt because it was used to create the platform, or the platform
             // would be null.
-            Assembly moverAssembly = Paths.LoadMoverRelatedAssembly(motionPlatformTypeNamespace);
+            Assembly platformAssembly = Paths.LoadMoverRelatedAssembly(platformModuleName);
 
             try
             {
                 // The namespace and type name are joined with a dot to form the full type name; if
                 // the type is missing, p is null and the next line throws.
-                Type p = moverAssembly.GetType(motionPlatformTypeNamespace + "." + motionPlatformTypeName);
+                Type p = platformAssembly.GetType(platformModuleName + "." + platformTypeName);
                 // The property declared on the platform type itself is tried first, so a
                 // redeclared Configuration with a more derived type wins over an inherited one.
                 PropertyInfo pi = p.GetProperty("Configuration", BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public);
