@@ -246,12 +246,12 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
             XPathNavigator n = xmlSource.CreateNavigator();
 
             // GetAttribute returns an empty string, not null, when the attribute is absent.
-            string m = n.GetAttribute("matchRange", String.Empty);
-            if (!DBConfiguration.RangeIsValid(m))
+            string matchRange = n.GetAttribute("matchRange", String.Empty);
+            if (!DBConfiguration.RangeIsValid(matchRange))
             {
                 throw new InvalidSectionFileFormatException(String.Format((IFormatProvider)CultureInfo.InvariantCulture, "Invalid matchList attribute on {0} '{1}' in section file '{2}'.", new object[] { n.Name, Name, fileName }));
             }
-            matches = new MatchList(m);
+            matches = new MatchList(matchRange);
 
             inputPattern = n.GetAttribute("inputPattern", String.Empty);
             // Empty patterns are accepted here because a placeholder rule has none. IsValid
@@ -269,11 +269,11 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
                 throw new InvalidSectionFileFormatException(String.Format((IFormatProvider)CultureInfo.InvariantCulture, "Invalid outputPattern attribute on {0} '{1}' in section file '{2}'.", new object[] { n.Name, Name, fileName }));
             }
 
-            m = n.GetAttribute("outputInvariant", String.Empty);
-            if (!String.IsNullOrEmpty(m))
+            string outputInvariantAttribute = n.GetAttribute("outputInvariant", String.Empty);
+            if (!String.IsNullOrEmpty(outputInvariantAttribute))
             {
                 // An absent attribute keeps outputInvariant at its default of false.
-                if (!Boolean.TryParse(m, out this.outputInvariant))
+                if (!Boolean.TryParse(outputInvariantAttribute, out this.outputInvariant))
                 {
                     throw new InvalidSectionFileFormatException(String.Format((IFormatProvider)CultureInfo.InvariantCulture, "Invalid outputInvariant attribute on {0} '{1}' in section file '{2}'.", new object[] { n.Name, Name, fileName }));
                 }
@@ -371,7 +371,7 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
                 return generated;
             }
 
-            Regex inputPattern = DBConfiguration.RegexFromItemPattern(this.Section.Name, InputPattern);
+            Regex inputRegex = DBConfiguration.RegexFromItemPattern(this.Section.Name, InputPattern);
             bool wildCarded = (DBConfiguration.NumberOfWildcards(InputPattern) > 0);
 
             // Only valid location items in this rule's own section are used as sources.
@@ -385,7 +385,7 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
 
                 // does this item match the regex and (if wildcarded) the
                 //  matchlist?
-                Match m = inputPattern.Match(locationItem.FullName);
+                Match m = inputRegex.Match(locationItem.FullName);
                 if (!m.Success)
                 {
                     continue;

@@ -326,10 +326,10 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
                     "Invalid pattern attribute on {0} '{1}' in section file '{2}'.", navigator.Name, Name, fileName));
             }
 
-            matchesString = navigator.GetAttribute("stride", "");
+            string strideString = navigator.GetAttribute("stride", "");
             // When stride is missing it defaults to 1, so every index in a gap gets filled.
-            if (!string.IsNullOrEmpty(matchesString))
-                stride = XmlConvert.ToInt32(matchesString);
+            if (!string.IsNullOrEmpty(strideString))
+                stride = XmlConvert.ToInt32(strideString);
             else
                 stride = 1;
         }

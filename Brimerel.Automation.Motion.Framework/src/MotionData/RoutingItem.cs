@@ -138,11 +138,11 @@ namespace Brimerel.Automation.Motion.Framework.MotionData {
                         navigator.Name, this.Name, fileName));
             }
             this.matches = new MatchList(matchesAttribute);
-            matchesAttribute = navigator.GetAttribute("capsuleRadius", string.Empty);
-            if (!string.IsNullOrEmpty(matchesAttribute)) {
+            string capsuleRadiusAttribute = navigator.GetAttribute("capsuleRadius", string.Empty);
+            if (!string.IsNullOrEmpty(capsuleRadiusAttribute)) {
                 // Parsed with the invariant culture, matching how AddXmlAttributes writes it, so
                 // "1.5" reads the same on any locale.
-                this.capsuleRadius = double.Parse(matchesAttribute, CultureInfo.InvariantCulture);
+                this.capsuleRadius = double.Parse(capsuleRadiusAttribute, CultureInfo.InvariantCulture);
             } else {
                 this.capsuleRadius = 1.0;
             }
@@ -152,11 +152,11 @@ namespace Brimerel.Automation.Motion.Framework.MotionData {
                 // FormatException.
                 this.straightLine = System.Xml.XmlConvert.ToBoolean(straightLineAttribute);
             }
-            straightLineAttribute = navigator.GetAttribute("requiredGripperState", string.Empty);
-            if (!string.IsNullOrEmpty(straightLineAttribute)) {
+            string requiredGripperStateAttribute = navigator.GetAttribute("requiredGripperState", string.Empty);
+            if (!string.IsNullOrEmpty(requiredGripperStateAttribute)) {
                 // An unrecognised gripper state is ignored and leaves the field at its default
                 // enum value.
-                switch (straightLineAttribute) {
+                switch (requiredGripperStateAttribute) {
                     case "Any":
                         this.RequiredGripperState = RequiredGripCommandState.Any;
                         break;

@@ -489,10 +489,10 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
 			{
 				oldCount = (int)countElement.Value;
 			}
-			countElement = Database.GetStateElement(CapacityID);
-			if (countElement != null && countElement.Value is int)
+			StateElement capacityElement = Database.GetStateElement(CapacityID);
+			if (capacityElement != null && capacityElement.Value is int)
 			{
-				capacity = (int)countElement.Value;
+				capacity = (int)capacityElement.Value;
 			}
 			// A missing capacity reads as -1, which rejects every n, including 0.
 			if (n < 0 || n > capacity)
