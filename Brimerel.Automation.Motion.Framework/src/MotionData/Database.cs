@@ -409,7 +409,6 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
         /// </summary>
         private void BuildPlannerGraph()
         {
-            Section section;
             lock (sectionDictionary)
             {
                 // Everything is reset inside the lock so that no reader sees a half-built graph.
@@ -420,9 +419,8 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
                 plannerDiagnostics.Clear();
 
                 // Construct nodes
-                foreach (Section item in Sections)
+                foreach (Section section in Sections)
                 {
-                    section = item;
                     section.ConstructPlannerNodes();
                 }
 
@@ -441,9 +439,8 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
                 }
 
                 // Construct edges
-                foreach (Section item in Sections)
+                foreach (Section section in Sections)
                 {
-                    section = item;
                     section.ConstructPlannerEdges();
                 }
 
@@ -574,8 +571,7 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
                 // Removed deleted sections.
                 foreach (string deletedKey in deletedKeys)
                 {
-                    string key = deletedKey;
-                    sectionDictionary.Remove(key);
+                    sectionDictionary.Remove(deletedKey);
                 }
 
                 modified = false;
@@ -682,17 +678,14 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
 
             Collection<DatabaseDiagnosticMessage> list = new Collection<DatabaseDiagnosticMessage>();
 
-            DatabaseDiagnosticMessage entry;
             foreach (var item in this.databaseDiagnostics)
             {
-                entry = item;
-                list.Add(entry);
+                list.Add(item);
             }
 
             foreach (var item in this.plannerDiagnostics)
             {
-                entry = item;
-                list.Add(entry);
+                list.Add(item);
             }
 
             return list;
@@ -764,7 +757,6 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
         public bool TryGetSectionInfo(string name, out SectionInfo info)
         {
             Section section;
-            SectionInfo sInfo;
             lock (sectionDictionary)
             {
                 if (!sectionDictionary.ContainsKey(name))
@@ -782,7 +774,7 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
                     return false;
                 }
 
-                sInfo = new SectionInfo
+                info = new SectionInfo
                 {
                     Name = section.Name,
                     Modified = section.Modified,
@@ -792,8 +784,6 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
                     HandlerName = section.HandlerName,
                     IconName = section.IconName
                 };
-
-                info = sInfo;
             }
 
             return true;

@@ -212,13 +212,13 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
                     n.CreateAttribute(null, "axis", String.Empty, step.Axis);
                     // Invariant culture, so the value reads back with the invariant double.Parse
                     // in the loader whatever the machine locale.
-                    n.CreateAttribute(null, "distance", String.Empty, step.Distance.ToString((IFormatProvider)CultureInfo.InvariantCulture));
+                    n.CreateAttribute(null, "distance", String.Empty, step.Distance.ToString(CultureInfo.InvariantCulture));
                     // Toward attributes are written only when TowardMode is true. The loader then
                     // defaults to false and 0.0.
                     if (step.TowardMode)
                     {
                         n.CreateAttribute(null, "towardMode", String.Empty, step.TowardMode.ToString());
-                        n.CreateAttribute(null, "towardValue", String.Empty, step.TowardValue.ToString((IFormatProvider)CultureInfo.InvariantCulture));
+                        n.CreateAttribute(null, "towardValue", String.Empty, step.TowardValue.ToString(CultureInfo.InvariantCulture));
                     }
                 }
 
@@ -249,7 +249,7 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
             string matchRange = n.GetAttribute("matchRange", String.Empty);
             if (!DBConfiguration.RangeIsValid(matchRange))
             {
-                throw new InvalidSectionFileFormatException(String.Format((IFormatProvider)CultureInfo.InvariantCulture, "Invalid matchList attribute on {0} '{1}' in section file '{2}'.", new object[] { n.Name, Name, fileName }));
+                throw new InvalidSectionFileFormatException(String.Format(CultureInfo.InvariantCulture, "Invalid matchList attribute on {0} '{1}' in section file '{2}'.", new object[] { n.Name, Name, fileName }));
             }
             matches = new MatchList(matchRange);
 
@@ -259,14 +259,14 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
             if (!String.IsNullOrEmpty(inputPattern) &&
                 !DBConfiguration.ExtrapolationPatternIsValid(inputPattern))
             {
-                throw new InvalidSectionFileFormatException(String.Format((IFormatProvider)CultureInfo.InvariantCulture, "Invalid inputPattern attribute on {0} '{1}' in section file '{2}'.", new object[] { n.Name, Name, fileName }));
+                throw new InvalidSectionFileFormatException(String.Format(CultureInfo.InvariantCulture, "Invalid inputPattern attribute on {0} '{1}' in section file '{2}'.", new object[] { n.Name, Name, fileName }));
             }
 
             outputPattern = n.GetAttribute("outputPattern", String.Empty);
             if (!String.IsNullOrEmpty(outputPattern) &&
                 !DBConfiguration.ExtrapolationPatternIsValid(outputPattern))
             {
-                throw new InvalidSectionFileFormatException(String.Format((IFormatProvider)CultureInfo.InvariantCulture, "Invalid outputPattern attribute on {0} '{1}' in section file '{2}'.", new object[] { n.Name, Name, fileName }));
+                throw new InvalidSectionFileFormatException(String.Format(CultureInfo.InvariantCulture, "Invalid outputPattern attribute on {0} '{1}' in section file '{2}'.", new object[] { n.Name, Name, fileName }));
             }
 
             string outputInvariantAttribute = n.GetAttribute("outputInvariant", String.Empty);
@@ -275,7 +275,7 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
                 // An absent attribute keeps outputInvariant at its default of false.
                 if (!Boolean.TryParse(outputInvariantAttribute, out this.outputInvariant))
                 {
-                    throw new InvalidSectionFileFormatException(String.Format((IFormatProvider)CultureInfo.InvariantCulture, "Invalid outputInvariant attribute on {0} '{1}' in section file '{2}'.", new object[] { n.Name, Name, fileName }));
+                    throw new InvalidSectionFileFormatException(String.Format(CultureInfo.InvariantCulture, "Invalid outputInvariant attribute on {0} '{1}' in section file '{2}'.", new object[] { n.Name, Name, fileName }));
                 }
             }
 
@@ -308,14 +308,14 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
                     else
                     {
                         string axis = n.GetAttribute("axis", String.Empty);
-                        double distance = double.Parse(n.GetAttribute("distance", String.Empty), (IFormatProvider)CultureInfo.InvariantCulture);
+                        double distance = double.Parse(n.GetAttribute("distance", String.Empty), CultureInfo.InvariantCulture);
                         bool towardMode = false;
                         double towardValue = 0.0;
                         string s = n.GetAttribute("towardMode", String.Empty);
                         if (!String.IsNullOrEmpty(s))
                         {
                             towardMode = Boolean.Parse(s);
-                            towardValue = Double.Parse(n.GetAttribute("towardValue", String.Empty), (IFormatProvider)CultureInfo.InvariantCulture);
+                            towardValue = Double.Parse(n.GetAttribute("towardValue", String.Empty), CultureInfo.InvariantCulture);
                         }
 
                         steps.Add(new ExtrapolationStep()
@@ -333,7 +333,7 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
                     // Any parse failure in the step, including a missing distance or a malformed
                     // towardMode, is reported as a single format error. The inner exception is not
                     // kept.
-                    throw new InvalidSectionFileFormatException(String.Format((IFormatProvider)CultureInfo.InvariantCulture, "Invalid attribute values on {0} '{1}' in section file '{2}'.", new object[] { n.Name, Name, fileName }));
+                    throw new InvalidSectionFileFormatException(String.Format(CultureInfo.InvariantCulture, "Invalid attribute values on {0} '{1}' in section file '{2}'.", new object[] { n.Name, Name, fileName }));
                 }
             }
             while (n.MoveToNext());
@@ -396,7 +396,7 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
                 {
                     // The pattern regex exposes the wildcard value as the group named "index", and
                     // only indices allowed by Matches are used.
-                    index = int.Parse(m.Result("${index}"), (IFormatProvider)CultureInfo.InvariantCulture);
+                    index = int.Parse(m.Result("${index}"), CultureInfo.InvariantCulture);
                     if (!Matches.Matches(index))
                     {
                         continue;
@@ -408,7 +408,7 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
                 {
                     // Every '#' in the output gets the same index. For example, index 3 with
                     // output "safe[#]" gives "safe[3]".
-                    outputName = OutputPattern.Replace("#", index.ToString((IFormatProvider)CultureInfo.InvariantCulture));
+                    outputName = OutputPattern.Replace("#", index.ToString(CultureInfo.InvariantCulture));
                 }
                 else
                 {
@@ -472,7 +472,7 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
                             this.Section.Database.AddDatabaseDiagnostic(
                                 DiagnosticSeverity.Error,
                                 item.FullName,
-                                String.Format((IFormatProvider)CultureInfo.InvariantCulture, "Cannot extrapolate from a joint location using rule '{0}'.", new object[] { FullName }));
+                                String.Format(CultureInfo.InvariantCulture, "Cannot extrapolate from a joint location using rule '{0}'.", new object[] { FullName }));
                             // Any Cartesian or Tool step in the rule rejects the whole derivation
                             // for a joint source. Steps already applied are discarded with the
                             // copy.
@@ -506,7 +506,7 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
                                 this.Section.Database.AddDatabaseDiagnostic(
                                     DiagnosticSeverity.Error,
                                     item.FullName,
-                                    String.Format((IFormatProvider)CultureInfo.InvariantCulture, "Cannot extrapolate from a Cartesian location using rule '{0}'.", new object[] { FullName }));
+                                    String.Format(CultureInfo.InvariantCulture, "Cannot extrapolate from a Cartesian location using rule '{0}'.", new object[] { FullName }));
                                 // Any Joint step in the rule rejects the whole derivation for a
                                 // Cartesian source.
                                 return null;
@@ -535,7 +535,7 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
                     this.Section.Database.AddDatabaseDiagnostic(
                         DiagnosticSeverity.Error,
                         item.FullName,
-                        String.Format((IFormatProvider)CultureInfo.InvariantCulture, "Cannot extrapolate from this type of location using rule '{0}'.", new object[] { FullName }));
+                        String.Format(CultureInfo.InvariantCulture, "Cannot extrapolate from this type of location using rule '{0}'.", new object[] { FullName }));
                     return null;
                 }
             }
@@ -576,7 +576,7 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
                 default:
                     this.Section.Database.AddDatabaseDiagnostic(DiagnosticSeverity.Warning,
                         FullName,
-                        String.Format((IFormatProvider)CultureInfo.InvariantCulture, "Bad axis '{0}' specified in Cartesian extrapolation step.", new object[] { step.Axis }));
+                        String.Format(CultureInfo.InvariantCulture, "Bad axis '{0}' specified in Cartesian extrapolation step.", new object[] { step.Axis }));
                     return false;
             }
 
@@ -619,7 +619,7 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
                 default:
                     this.Section.Database.AddDatabaseDiagnostic(DiagnosticSeverity.Warning,
                         FullName,
-                        String.Format((IFormatProvider)CultureInfo.InvariantCulture, "Bad axis '{0}' specified in Tool extrapolation step.", new object[] { step.Axis }));
+                        String.Format(CultureInfo.InvariantCulture, "Bad axis '{0}' specified in Tool extrapolation step.", new object[] { step.Axis }));
                     return false;
             }
 
@@ -641,13 +641,13 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
             // Axis must be an integer from 0 to NumberOfAxes - 1.
             if (!Int32.TryParse(step.Axis,
                 System.Globalization.NumberStyles.Integer,
-                (IFormatProvider)CultureInfo.InvariantCulture,
+                CultureInfo.InvariantCulture,
                 out axisNumber) ||
                 axisNumber < 0 || axisNumber >= AxisLocation.NumberOfAxes)
             {
                 this.Section.Database.AddDatabaseDiagnostic(DiagnosticSeverity.Warning,
                     FullName,
-                    String.Format((IFormatProvider)CultureInfo.InvariantCulture, "Bad axis number '{0}' specified in Joint extrapolation step.", new object[] { step.Axis }));
+                    String.Format(CultureInfo.InvariantCulture, "Bad axis number '{0}' specified in Joint extrapolation step.", new object[] { step.Axis }));
                 return false;
             }
 

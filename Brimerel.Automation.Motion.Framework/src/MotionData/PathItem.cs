@@ -112,7 +112,7 @@ namespace Brimerel.Automation.Motion.Framework.MotionData {
             }
             // The attribute is written even when the list is empty, giving points="", which the
             // constructor reads back as an empty collection.
-            navigator.CreateAttribute((string)null, "points", string.Empty, locationsBuilder.ToString());
+            navigator.CreateAttribute(null, "points", string.Empty, locationsBuilder.ToString());
 
             StringBuilder settingsBuilder = new StringBuilder();
             firstPass = true;
@@ -122,7 +122,7 @@ namespace Brimerel.Automation.Motion.Framework.MotionData {
                 firstPass = false;
                 settingsBuilder.Append(name);
             }
-            navigator.CreateAttribute((string)null, "speeds", string.Empty, settingsBuilder.ToString());
+            navigator.CreateAttribute(null, "speeds", string.Empty, settingsBuilder.ToString());
         }
 
         /// <summary>
