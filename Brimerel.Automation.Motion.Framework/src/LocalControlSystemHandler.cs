@@ -60,7 +60,7 @@ namespace Brimerel.Automation.Motion.Framework
 			// database and the platform. Each namespace also selects the assembly to load.
 			PlatformConfiguration.ExtractTypeNames(configFileName, out moverNamespace, out moverTypeName, out databaseNamespace, out databaseTypeName, out platformConfigNamespace, out platformConfigTypeName);
 
-			Assembly configHandlerAssembly = Paths.LoadMoverRelatedAssembly(moverNamespace);
+			Assembly moverAssembly = Paths.LoadMoverRelatedAssembly(moverNamespace);
 			Assembly platformAssembly = Paths.LoadMoverRelatedAssembly(platformConfigNamespace);
 			Assembly databaseAssembly = Paths.LoadMoverRelatedAssembly(databaseNamespace);
 
@@ -91,7 +91,7 @@ namespace Brimerel.Automation.Motion.Framework
 
 			// The mover constructor must accept the platform and the database, in that order.
 			ISmartMover mover =
-				(ISmartMover)configHandlerAssembly.CreateInstance(
+				(ISmartMover)moverAssembly.CreateInstance(
 					moverNamespace + "." + moverTypeName, false, BindingFlags.Default, null, new object[] { motionSystem, db }, null, null);
 			db.Load();
 			return mover;

@@ -379,20 +379,19 @@ namespace Brimerel.Automation.Motion.Framework.Locations
         /// <returns>The Euler angles.</returns>
         public Vector3 ToEuler()
         {
-            // These are rotation-matrix elements, valid only for a unit quaternion: wy2 = m00, wx2
-            // = m10, wz2 = m20, wz1 = m01, wy1 = m11, wx1 = m21.
-            double wy2 = 1 - 2*(z*z + y*y);
-            double wx2 = 2 * (w * z + x * y);
-            double wz2 = 2 * (x * z - w * y);
-            double wz1 = 2 * (x * y - w * z);
-            double wy1 = 1 - 2 * (z * z + x * x);
+            // These are rotation-matrix elements, valid only for a unit quaternion.
+            double m00 = 1 - 2*(z*z + y*y);
+            double m10 = 2 * (w * z + x * y);
+            double m20 = 2 * (x * z - w * y);
+            double m01 = 2 * (x * y - w * z);
+            double m11 = 1 - 2 * (z * z + x * x);
 
-            double wx1  = 2 * (y * z + w * x);
+            double m21  = 2 * (y * z + w * x);
 
             Vector3 result = new Vector3();
             // Pitch = atan2(-m20, sqrt(m00² + m10²)) always lies in [-90, 90] degrees. Unlike
             // asin, it cannot leave its domain when rounding pushes |m20| slightly above 1.
-            result.Y = Math.Atan2(-wz2, Math.Sqrt(wy2*wy2 + wx2*wx2));
+            result.Y = Math.Atan2(-m20, Math.Sqrt(m00*m00 + m10*m10));
             // Near ±90 degrees of pitch only a combination of yaw and roll is defined. Yaw is
             // fixed at 0 and all of it goes into roll, taken from m01 and m11.
             if (Math.Abs(Math.Abs(result.Y) - Math.PI / 2.0) < EulerEpsilon)
@@ -400,19 +399,19 @@ namespace Brimerel.Automation.Motion.Framework.Locations
                 result.Z = 0;
                 if (result.Y > 0)
                 {
-                    result.X = Math.Atan2(wz1, wy1);
+                    result.X = Math.Atan2(m01, m11);
                 }
                 else
                 {
                     // Mirror of the branch above for pitch near -90 degrees.
-                    result.X = -Math.Atan2(wz1, wy1);
+                    result.X = -Math.Atan2(m01, m11);
                 }
             }
             else
             {
-                result.Z = Math.Atan2(wx2 , wy2);
+                result.Z = Math.Atan2(m10 , m00);
                 // 1 - 2(y² + x²) is m22, so roll = atan2(m21, m22).
-                result.X = Math.Atan2(wx1, 1 - 2*(y*y + x*x));
+                result.X = Math.Atan2(m21, 1 - 2*(y*y + x*x));
             }
 
             // Results are in degrees, the same unit FromEuler takes, with X = roll, Y = pitch and

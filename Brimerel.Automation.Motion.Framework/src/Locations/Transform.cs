@@ -129,13 +129,13 @@ namespace Brimerel.Automation.Motion.Framework.Locations
             // Removes the braces and splits on commas. For example, "{1, 2, 3, 1, 0, 0, 0}" gives
             // 7 parts: the first 3 are rejoined for the position and the last 4 for the
             // orientation.
-            string[] splitConent = content.Substring(1, content.Length - 2)
+            string[] splitContent = content.Substring(1, content.Length - 2)
                 .Split(',');
 
             var isValid =
-                    splitConent.Length == 7 &&
-                    Vector3.TryParse(splitConent[0] + "," + splitConent[1] + "," + splitConent[2], out position) &&
-                    Quaternion.TryParse(splitConent[3] + "," + splitConent[4] + "," + splitConent[5] + "," + splitConent[6], out orientation);
+                    splitContent.Length == 7 &&
+                    Vector3.TryParse(splitContent[0] + "," + splitContent[1] + "," + splitContent[2], out position) &&
+                    Quaternion.TryParse(splitContent[3] + "," + splitContent[4] + "," + splitContent[5] + "," + splitContent[6], out orientation);
 
             if (!isValid)
             {

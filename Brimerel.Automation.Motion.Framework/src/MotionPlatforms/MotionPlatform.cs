@@ -281,12 +281,12 @@ namespace Brimerel.Automation.Motion.Framework.MotionPlatforms
       }
 
       bool created;
-      const string mutexCreator = "M";
+      const string mutexNamePrefix = "M";
 
       // The mutex is not taken with initiallyOwned. Exclusivity comes only from whether this call
       // created the name "M_" plus the configuration name. While any handle to that name stays
       // open, another Connect on the machine gets created == false and fails.
-      platformMutex = new Mutex(false, mutexCreator + "_" + configuration.Name, out created);
+      platformMutex = new Mutex(false, mutexNamePrefix + "_" + configuration.Name, out created);
 
       if (!created)
       {

@@ -656,15 +656,15 @@ namespace Brimerel.Automation.Motion.Framework.MotionPlatforms {
 				// without touching the assembly again. Assigning null through the setter makes the
 				// next read load again.
 				if (this.kinematics == null) {
-					Assembly kbcAssembly;
+					Assembly kinematicsAssembly;
 					// The module name does two jobs. It locates the assembly, and with
 					// ".Kinematics" appended it names the type to create, so module "Abc" must
 					// contain type "Abc.Kinematics".
-					kbcAssembly = Paths.LoadMoverRelatedAssembly(kinematicsModuleName);
+					kinematicsAssembly = Paths.LoadMoverRelatedAssembly(kinematicsModuleName);
 					// The type lookup is case-sensitive because ignoreCase is false. No
 					// constructor arguments are passed, so the type is built through a
 					// parameterless constructor.
-					kinematics = (IKinematics)kbcAssembly.CreateInstance(kinematicsModuleName + ".Kinematics", false, BindingFlags.ExactBinding, null, null, null, null);
+					kinematics = (IKinematics)kinematicsAssembly.CreateInstance(kinematicsModuleName + ".Kinematics", false, BindingFlags.ExactBinding, null, null, null, null);
 					// This links the new object back to this configuration before it is held and
 					// returned. Only a loaded instance gets this link; an object passed to the
 					// setter keeps whatever Configuration it already has.
