@@ -166,9 +166,8 @@ namespace Brimerel.Automation.Motion.Framework
             // in the configuration file, an uninitialized instance, or simply invalid values for
             // properties of the local system.
             bool localSystemFound = false;
-            foreach (ControlSystemInfo c in controlSystems)
+            foreach (ControlSystemInfo controlSystemInfo in controlSystems)
             {
-                ControlSystemInfo controlSystemInfo = c;
                 // Entries from the file start as unmodified, so the forced local-system values
                 // below do not count as changes.
                 controlSystemInfo.Modified = false;

@@ -195,8 +195,8 @@ namespace Brimerel.Automation.Motion.Framework.Locations
             // Copying start carries over its pose and offset invariance, which the check above
             // guarantees match end.
             CartesianLocation answer = new CartesianLocation(start);
-            Vector3 position = Vector3.Lerp(start.Position.Position, end.Position.Position, (double)t);
-            Quaternion orientation = Quaternion.Slerp(start.Position.Orientation, end.Position.Orientation, (double)t);
+            Vector3 position = Vector3.Lerp(start.Position.Position, end.Position.Position, t);
+            Quaternion orientation = Quaternion.Slerp(start.Position.Orientation, end.Position.Orientation, t);
             answer.Position = new Transform(position, orientation);
             // Example: t = 0.25 with start 10 and end 30 gives 0.75*10 + 0.25*30 = 15.
             answer.ExtraAxis = (1.0 - t) * start.ExtraAxis + t * end.ExtraAxis;

@@ -114,15 +114,15 @@ namespace Brimerel.Automation.Motion.Framework.Locations
         public Quaternion(Vector3 axisOfRotation, double angleInDegrees)
         {
             // convert to radians
-            double theta = (double)(angleInDegrees * (Math.PI / 180.0));
+            double theta = angleInDegrees * (Math.PI / 180.0);
             //convert to quaternion
             double scale = Math.Sin(theta / 2.0);
             // Gives a unit quaternion only if the axis is unit length. Example: axis (0,0,1) and
             // 90 degrees give (0, 0, 0.7071, 0.7071).
             this.w = Math.Cos(theta / 2.0);
-            this.x = (double)(axisOfRotation.X * scale);
-            this.y = (double)(axisOfRotation.Y * scale);
-            this.z = (double)(axisOfRotation.Z * scale);
+            this.x = axisOfRotation.X * scale;
+            this.y = axisOfRotation.Y * scale;
+            this.z = axisOfRotation.Z * scale;
         }
 
         /// <summary>
@@ -352,12 +352,10 @@ namespace Brimerel.Automation.Motion.Framework.Locations
         {
              // Rz * Ry * Rx: applied to a vector, X rotates first, then Y, then Z. Example:
              // FromEuler(90,0,0) gives (0, 0, 0.7071, 0.7071).
-             Quaternion ret = new Quaternion(
+             return new Quaternion(
                  new Vector3(0, 0, 1), zRotationInDegrees)*
                   new Quaternion(new Vector3(0, 1, 0), yRotationInDegrees)*
                   new Quaternion(new Vector3(1, 0, 0), xRotationInDegrees);
-
-            return ret;
         }
 
         /// <summary>

@@ -87,9 +87,9 @@ namespace Brimerel.Automation.Motion.Framework.MotionPlatforms
             sb.Append("{ ");
             sb.Append(this.commandState.ToString());
             sb.Append(" ");
-            sb.Append(this.distance.ToString((IFormatProvider)CultureInfo.InvariantCulture));
+            sb.Append(this.distance.ToString(CultureInfo.InvariantCulture));
             sb.Append(" ");
-            sb.Append(this.temperature.ToString((IFormatProvider)CultureInfo.InvariantCulture));
+            sb.Append(this.temperature.ToString(CultureInfo.InvariantCulture));
             sb.Append(" }");
             writer.WriteLine(sb.ToString());
         }
@@ -108,8 +108,8 @@ namespace Brimerel.Automation.Motion.Framework.MotionPlatforms
             if (p.Length != 5 ||
                 !p[0].Equals("{") ||
                 !p[4].Equals("}")
-                || !double.TryParse(p[2], System.Globalization.NumberStyles.Float, (IFormatProvider)CultureInfo.InvariantCulture, out this.distance)
-                || !double.TryParse(p[3], System.Globalization.NumberStyles.Float, (IFormatProvider)CultureInfo.InvariantCulture, out this.temperature))
+                || !double.TryParse(p[2], System.Globalization.NumberStyles.Float, CultureInfo.InvariantCulture, out this.distance)
+                || !double.TryParse(p[3], System.Globalization.NumberStyles.Float, CultureInfo.InvariantCulture, out this.temperature))
             {
                 throw new FormatException(Resources.deserializationFailed);
             }

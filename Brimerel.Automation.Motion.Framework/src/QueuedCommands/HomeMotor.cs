@@ -99,7 +99,7 @@ namespace Brimerel.Automation.Motion.Framework.QueuedCommands
                 throw new ArgumentOutOfRangeException("motorNumber", Resources.motorNumberOutOfRange);
             }
             this.MotorNumber = motorNumber;
-            this.Description = "HomeMotor(" + motorNumber.ToString((IFormatProvider)CultureInfo.InvariantCulture) + ")";
+            this.Description = "HomeMotor(" + motorNumber.ToString(CultureInfo.InvariantCulture) + ")";
         }
 
         /// <summary>

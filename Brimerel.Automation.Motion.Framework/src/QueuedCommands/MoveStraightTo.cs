@@ -192,7 +192,7 @@ namespace Brimerel.Automation.Motion.Framework.QueuedCommands
          if (String.IsNullOrEmpty(destinationName))
             throw new ArgumentNullException("destinationName");
 
-         if (transform == (Transform)null)
+         if (transform == null)
             throw new ArgumentNullException("transform");
 
 			this.destinationName = destinationName;
