@@ -909,7 +909,7 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls {
         /// Skips derived locations and writes only locations whose flag actually changes, then
         /// rebuilds the tree once at the end.
         /// </summary>
-        private void SetSectionNeedsVerificationFlags(string sectionName, bool v) {
+        private void SetSectionNeedsVerificationFlags(string sectionName, bool needsVerification) {
             Collection<ItemIdentification> itemNames = this.MotionDatabase.GetItemNames(sectionName);
 
             try {
@@ -921,8 +921,8 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls {
                     // section.
                     LocationItem location = this.motionDatabase.GetItem(DBConfiguration.CanonicalItemName(item.ItemName, sectionName), item.ItemType) as LocationItem;
 
-                    if (location.NeedsVerification != v) {
-                        location.NeedsVerification = v;
+                    if (location.NeedsVerification != needsVerification) {
+                        location.NeedsVerification = needsVerification;
                         this.motionDatabase.UpdateItem(location);
                     }
                 }
@@ -1112,39 +1112,39 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls {
                     } else {
                         try {
                             String fullSectionName = e.Node.Parent.Parent.Text;
-                            String fullNewItemName = e.Label;
+                            String newItemName = e.Label;
                             Item newItem;
 
                             switch (parseItemTypeNodeText(e.Node.Parent.Text)) {
                               case ItemType.Location:
                                 newItem = new LocationItem();
                                 newItem.SectionName = fullSectionName;
-                                newItem.Name = fullNewItemName;
+                                newItem.Name = newItemName;
                                 break;
                               case ItemType.Speed:
                                 newItem = new SettingsItem();
                                 newItem.SectionName = fullSectionName;
-                                newItem.Name = fullNewItemName;
+                                newItem.Name = newItemName;
                                 break;
                               case ItemType.Path:
                                 newItem = new PathItem();
                                 newItem.SectionName = fullSectionName;
-                                newItem.Name = fullNewItemName;
+                                newItem.Name = newItemName;
                                 break;
                               case ItemType.Region:
                                 newItem = new RegionItem();
                                 newItem.SectionName = fullSectionName;
-                                newItem.Name = fullNewItemName;
+                                newItem.Name = newItemName;
                                 break;
                               case ItemType.Interpolation:
                                 newItem = new InterpolationItem();
                                 newItem.SectionName = fullSectionName;
-                                newItem.Name = fullNewItemName;
+                                newItem.Name = newItemName;
                                 break;
                               case ItemType.Extrapolation:
                                 newItem = new ExtrapolationItem();
                                 newItem.SectionName = fullSectionName;
-                                newItem.Name = fullNewItemName;
+                                newItem.Name = newItemName;
                                 break;
                               default:
                                 newItem = null;
@@ -1156,7 +1156,7 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls {
 
                             // The node text is set before formatting so the placeholder name no
                             // longer matches, and later edits become renames.
-                            e.Node.Text = fullNewItemName;
+                            e.Node.Text = newItemName;
                             this.formatItemNode(e.Node, newItem);
                             this.ReportDBModifiedState();
                         } catch (DBException exception) {

@@ -207,10 +207,10 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls
         /// </summary>
         private MotionPlatforms.MotionSettings GetClampedMotionSettings()
         {
-            var aMoverVelocity = mover.GetMotionSettings();
-            var maxJogVelocity = moverConfiguration.MaximumManualMotionSettings;
+            var moverSettings = mover.GetMotionSettings();
+            var maxManualSettings = moverConfiguration.MaximumManualMotionSettings;
 
-            return new MotionPlatforms.MotionSettings(Math.Min(aMoverVelocity.Velocity,maxJogVelocity.Velocity),Math.Min(aMoverVelocity.Acceleration,maxJogVelocity.Acceleration),Math.Min(aMoverVelocity.Jerk,maxJogVelocity.Jerk));
+            return new MotionPlatforms.MotionSettings(Math.Min(moverSettings.Velocity,maxManualSettings.Velocity),Math.Min(moverSettings.Acceleration,maxManualSettings.Acceleration),Math.Min(moverSettings.Jerk,maxManualSettings.Jerk));
         }
 
         /// <summary>

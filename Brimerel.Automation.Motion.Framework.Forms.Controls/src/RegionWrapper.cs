@@ -111,10 +111,10 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls {
                 region.LocationPatterns.Clear();
                 // Splitting on spaces leaves empty pieces for repeated spaces; those are dropped,
                 // so "A1  B2" still stores two patterns.
-                string[] aa = value.Split(new char[] {' '});
-                foreach (string s2 in aa) {
-                    if (!String.IsNullOrEmpty(s2)) {
-                        region.LocationPatterns.Add(s2);
+                string[] patterns = value.Split(new char[] {' '});
+                foreach (string pattern in patterns) {
+                    if (!String.IsNullOrEmpty(pattern)) {
+                        region.LocationPatterns.Add(pattern);
                     }
                 }
             }
