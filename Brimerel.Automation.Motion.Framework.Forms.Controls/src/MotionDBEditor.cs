@@ -869,9 +869,7 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls {
         static ItemType parseItemTypeNodeText(String nodeText) {
             // Drops the final character and parses case-insensitively, e.g. "paths" becomes Path;
             // an unmatched name throws ArgumentException.
-            object itemType = Enum.Parse(typeof(ItemType), nodeText.Substring(0, nodeText.Length - 1), true);
-
-            return (ItemType)itemType;
+            return (ItemType)Enum.Parse(typeof(ItemType), nodeText.Substring(0, nodeText.Length - 1), true);
         }
 
         /// <summary>
@@ -1287,9 +1285,7 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls {
 
                 if (n.Parent == null) {
                     foreach (MenuItem m in this.SectionMenuItems) {
-                        MenuItem item = m;
-
-                        this.itemContext.MenuItems.Add(item);
+                        this.itemContext.MenuItems.Add(m);
                     }
 
                     this.itemContext.MenuItems.Add(new MenuItem("&Create Section", new EventHandler(this.SectionNew_Click)));
@@ -1322,9 +1318,7 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls {
                     // texts "locations" and "speeds".
                     if (n.Parent.Text == "locations") {
                         foreach (MenuItem m in this.LocationMenuItems) {
-                            MenuItem item = m;
-
-                            this.itemContext.MenuItems.Add(item);
+                            this.itemContext.MenuItems.Add(m);
                         }
 
                         this.itemContext.MenuItems.Add(new MenuItem("&Mark as Tested", new EventHandler(this.ItemMarkTested_Click)));
@@ -1332,9 +1326,7 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls {
                         this.itemContext.MenuItems.Add(new MenuItem("-"));
                     } else if (n.Parent.Text == "speeds") {
                         foreach (MenuItem m in this.SettingsMenuItems) {
-                            MenuItem item = m;
-
-                            this.itemContext.MenuItems.Add(item);
+                            this.itemContext.MenuItems.Add(m);
                         }
                     } 
                     

@@ -413,7 +413,7 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls
                 try
                 {
                     step = int.Parse(this.StepJogValue.Text, CultureInfo.InvariantCulture);
-                    step = (int)MoverJogger.RestrictRange(step, MoverJogger.JoggerConfig.MinimumStepJogLength, MoverJogger.JoggerConfig.MaximumStepJogLength);
+                    step = MoverJogger.RestrictRange(step, MoverJogger.JoggerConfig.MinimumStepJogLength, MoverJogger.JoggerConfig.MaximumStepJogLength);
                 }
                 catch (Exception)
                 {
@@ -429,7 +429,7 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls
 
             set
             {
-                value = (int)MoverJogger.RestrictRange<int>(value, MoverJogger.JoggerConfig.MinimumStepJogLength, MoverJogger.JoggerConfig.MaximumStepJogLength);
+                value = MoverJogger.RestrictRange<int>(value, MoverJogger.JoggerConfig.MinimumStepJogLength, MoverJogger.JoggerConfig.MaximumStepJogLength);
                 StepJogValue.Text = value.ToString(CultureInfo.InvariantCulture);
             }
         }

@@ -84,12 +84,12 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls {
                     case "Velocity":
                         // Checks the stored fraction rather than the percentage, so values loaded
                         // from storage outside 1 to 100% are flagged too.
-                        if ((settings.Settings.Velocity < 0.01) || (settings.Settings.Velocity > 1.0)) {
+                        if ((settings.Settings.Velocity < MotionSettings.MinimumVelocity) || (settings.Settings.Velocity > MotionSettings.MaximumVelocity)) {
                             return "Velocity must be between 1 and 100%.";
                         }
                         break;
                     case "Acceleration":
-                        if ((settings.Settings.Acceleration < 0.01) || (settings.Settings.Acceleration > 1.0)) {
+                        if ((settings.Settings.Acceleration < MotionSettings.MinimumAcceleration) || (settings.Settings.Acceleration > MotionSettings.MaximumAcceleration)) {
                             return "Acceleration must be between 1 and 100%.";
                         }
                         break;
