@@ -362,11 +362,11 @@ namespace Brimerel.Automation.Motion.Devices.JalleVik
             ModuleErrorCodes code = (ModuleErrorCodes)result;
             if (code != ModuleErrorCodes.Success)
             {
-                var ecode = new ThermotorException(ModuleErrorCodesToString(code));
+                var exception = new ThermotorException(ModuleErrorCodesToString(code));
                 // The raw byte goes on the exception so callers can test the exact code, including
                 // values the enum does not name.
-                ecode.ModuleErrorCode = result;
-                throw ecode;
+                exception.ModuleErrorCode = result;
+                throw exception;
             }
         }
 
