@@ -46,8 +46,7 @@ namespace Brimerel.Automation.Motion.Devices.NorvoFen
 
 
         /// <summary>
-        /// Command values are written into requests as literal numbers by each method, so changing
-        /// a value here does not change what is sent.
+        /// The command byte that each method writes at the start of its request.
         /// </summary>
         enum CommandCode
         {
@@ -252,7 +251,7 @@ namespace Brimerel.Automation.Motion.Devices.NorvoFen
                 byte[] request = new byte[1];    // Command code
                 int offset = 0;
 
-                request[offset++] = 0;  //TM_ID
+                request[offset++] = (byte)CommandCode.TM_ID;
 
                 byte[] response;
 
@@ -294,7 +293,7 @@ namespace Brimerel.Automation.Motion.Devices.NorvoFen
                 byte[] request = new byte[1];    // Command code
                 int offset = 0;
 
-                request[offset++] = 3;  //TM_OPTIONS
+                request[offset++] = (byte)CommandCode.TM_OPTIONS;
 
                 byte[] response;
 
@@ -328,7 +327,7 @@ namespace Brimerel.Automation.Motion.Devices.NorvoFen
                 byte[] request = new byte[1];    // Command code
                 int offset = 0;
 
-                request[offset++] = 1;  //TM_PROTO
+                request[offset++] = (byte)CommandCode.TM_PROTO;
 
                 byte[] response;
 
@@ -372,7 +371,7 @@ namespace Brimerel.Automation.Motion.Devices.NorvoFen
                 byte[] request = new byte[1];    // Command code
                 int offset = 0;
 
-                request[offset++] = 2;  //TM_VERSION
+                request[offset++] = (byte)CommandCode.TM_VERSION;
 
                 byte[] response;
 
@@ -413,7 +412,7 @@ namespace Brimerel.Automation.Motion.Devices.NorvoFen
                 byte[] request = new byte[2];    // Command code + on/off
                 int offset = 0;
 
-                request[offset++] = 16;
+                request[offset++] = (byte)CommandCode.ML_SET_POWER_RELAY;
 
                 // BitConverter.GetBytes(bool) yields a single byte, 1 for true and 0 for false,
                 // which fills the second request byte.
@@ -449,7 +448,7 @@ namespace Brimerel.Automation.Motion.Devices.NorvoFen
 
                 int offset = 0;
 
-                request[offset++] = 46;
+                request[offset++] = (byte)CommandCode.ML_MODULE_STATE;
 
                 byte[] response;
 
@@ -495,7 +494,7 @@ namespace Brimerel.Automation.Motion.Devices.NorvoFen
 
                 int offset = 0;
 
-                request[offset++] = 44;
+                request[offset++] = (byte)CommandCode.ML_STATUS;
 
                 byte[] response;
 
@@ -540,7 +539,7 @@ namespace Brimerel.Automation.Motion.Devices.NorvoFen
                 byte[] request = new byte[1];    // Command code
                 int offset = 0;
 
-                request[offset++] = 80;
+                request[offset++] = (byte)CommandCode.TM_CONFIGDEFAULT;
 
                 byte[] response;
 
@@ -571,7 +570,7 @@ namespace Brimerel.Automation.Motion.Devices.NorvoFen
                 byte[] request = new byte[1];    // Command code
                 int offset = 0;
 
-                request[offset++] = 81;
+                request[offset++] = (byte)CommandCode.TM_CONFIGLOAD;
 
                 byte[] response;
 
@@ -602,7 +601,7 @@ namespace Brimerel.Automation.Motion.Devices.NorvoFen
                 byte[] request = new byte[1];    // Command code
                 int offset = 0;
 
-                request[offset++] = 82;
+                request[offset++] = (byte)CommandCode.TM_CONFIGSAVE;
 
                 byte[] response;
 
@@ -633,7 +632,7 @@ namespace Brimerel.Automation.Motion.Devices.NorvoFen
                 byte[] request = new byte[1];    // Command code
                 int offset = 0;
 
-                request[offset++] = 83;
+                request[offset++] = (byte)CommandCode.TM_RESET;
 
                 byte[] response;
 
@@ -666,7 +665,7 @@ namespace Brimerel.Automation.Motion.Devices.NorvoFen
                 byte[] request = new byte[5];    // command + 4 byte value
                 int offset = 0;
 
-                request[offset++] = 127;
+                request[offset++] = (byte)CommandCode.TG_BOOTLOADER;
 
                 // The bytes are copied as BitConverter produces them, in the same order used to
                 // decode the replies.
@@ -702,7 +701,7 @@ namespace Brimerel.Automation.Motion.Devices.NorvoFen
                 byte[] request = new byte[1];    // Command code
                 int offset = 0;
 
-                request[offset++] = 88;
+                request[offset++] = (byte)CommandCode.TM_KEYREWIND;
 
                 byte[] response;
 
@@ -737,7 +736,7 @@ namespace Brimerel.Automation.Motion.Devices.NorvoFen
                 byte[] request = new byte[1];    // Command code
                 int offset = 0;
 
-                request[offset++] = 89;
+                request[offset++] = (byte)CommandCode.TM_KEYGETNEXT;
 
                 byte[] response;
 
@@ -770,7 +769,7 @@ namespace Brimerel.Automation.Motion.Devices.NorvoFen
             {
                 byte[] request = new byte[1];    // Command code
                 int offset = 0;
-                request[offset++] = 93;
+                request[offset++] = (byte)CommandCode.TM_SERIAL_GET;
 
                 byte[] response;
 
@@ -805,7 +804,7 @@ namespace Brimerel.Automation.Motion.Devices.NorvoFen
                 // receives 21 bytes whatever the string length.
                 byte[] request = new byte[1 + IdentifierLength];
                 int offset = 0;
-                request[offset++] = 94;
+                request[offset++] = (byte)CommandCode.TM_SERIAL_SET;
                 // Serial numbers longer than IdentifierLength are cut off without an error.
                 StringToBytes(serialNumber, request, offset, IdentifierLength);
                 offset += IdentifierLength;
@@ -841,7 +840,7 @@ namespace Brimerel.Automation.Motion.Devices.NorvoFen
                 // the module as the same key.
                 byte[] request = new byte[1 + IdentifierLength];
                 int offset = 0;
-                request[offset++] = 90;
+                request[offset++] = (byte)CommandCode.TM_SETTING_INFO;
                 StringToBytes(key, request, offset, IdentifierLength);
                 offset += IdentifierLength;
 
@@ -887,7 +886,7 @@ namespace Brimerel.Automation.Motion.Devices.NorvoFen
             {
                 byte[] request = new byte[1 + IdentifierLength];
                 int offset = 0;
-                request[offset++] = 91;
+                request[offset++] = (byte)CommandCode.TM_SETTING_GET;
                 StringToBytes(key, request, offset, IdentifierLength);
                 offset += IdentifierLength;
 
@@ -924,7 +923,7 @@ namespace Brimerel.Automation.Motion.Devices.NorvoFen
                 // at offset 21.
                 byte[] request = new byte[1 + IdentifierLength + 4];
                 int offset = 0;
-                request[offset++] = 92;
+                request[offset++] = (byte)CommandCode.TM_SETTING_SET;
                 StringToBytes(key, request, offset, IdentifierLength);
                 offset += IdentifierLength;
 

@@ -392,8 +392,8 @@ namespace Brimerel.Automation.Motion.Devices.ZenteNix
                 }
 
                 // Construct the packet
-                dataRelay[dataLength++] = 0xf8;    // magic 0
-                dataRelay[dataLength++] = 0xad;    // magic 1
+                dataRelay[dataLength++] = magicLow;
+                dataRelay[dataLength++] = magicHigh;
                 int checksumStart = dataLength;
                 // The high nibble stays 0 (PacketType.Command); only 0..15 fit in the low nibble.
                 dataRelay[dataLength++] = (byte)(sequenceNumber & 0x0f);
@@ -473,7 +473,7 @@ namespace Brimerel.Automation.Motion.Devices.ZenteNix
                         // broadcast operations go multiple times to handle the
                         // situation where the first packet is mangled due to the
                         // unknown baud rate of targets.
-                        if ((address >= 128) && (BroadcastTransmissions > 1))
+                        if ((address >= MultipleAddressThreshold) && (BroadcastTransmissions > 1))
                         {
                             for (int i = 1; i < BroadcastTransmissions; i++)
                             {
@@ -498,7 +498,7 @@ namespace Brimerel.Automation.Motion.Devices.ZenteNix
 
                     // Broadcast address messages (128-255) do not need to parse
                     // return messages from the device.
-                    if (address >= 128)
+                    if (address >= MultipleAddressThreshold)
                     {
                         // This is to make sure that all the data actually got pushed out the serialport
                         DrainPortWrite();
@@ -533,7 +533,7 @@ namespace Brimerel.Automation.Motion.Devices.ZenteNix
 
                         // The high nibble of byte 2 must be PacketType.Reply (1); the low nibble
                         // carries the sequence.
-                        if ((replyPacket[0] != 0xf8) || (replyPacket[1] != 0xad) || (((replyPacket[2] & 0xf0) >> 4) != (int)PacketType.Reply))
+                        if ((replyPacket[0] != magicLow) || (replyPacket[1] != magicHigh) || (((replyPacket[2] & 0xf0) >> 4) != (int)PacketType.Reply))
                         {
                             ++errorCounters.HeaderErrorCount;
                             retry = new TransportLayerException(Resources.InvalidPacketHeader);
