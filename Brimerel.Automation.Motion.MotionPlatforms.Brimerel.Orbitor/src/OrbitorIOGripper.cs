@@ -193,15 +193,15 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
             try
             {
                 ushort objectSensorBit = (ushort)(1 << config.ObjectSensorInput);
-                bool powerOn;
-                bool stepLost;
-                ushort inputStatus;
-                int enCount;
-                int encoderError;
-                ushort outputStatus;
-                module.Status(out powerOn, out stepLost, out inputStatus, out enCount, out encoderError, out outputStatus);
-                // The sensor bit is tested against the output status word, not inputStatus.
-                objectPresent = ((outputStatus & objectSensorBit) != 0);
+                bool done;
+                bool error;
+                ushort completionCount;
+                int actualPosition;
+                int commandedPosition;
+                ushort inputBits;
+                module.Status(out done, out error, out completionCount, out actualPosition, out commandedPosition, out inputBits);
+                // The sensor bit is tested against the module's input bits.
+                objectPresent = ((inputBits & objectSensorBit) != 0);
                 if (CommandState == GripCommandState.Opened)
                 {
                     // While opening, Distance is 1.0, which keeps object detection independent of

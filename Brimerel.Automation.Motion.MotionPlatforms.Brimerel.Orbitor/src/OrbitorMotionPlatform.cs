@@ -1154,13 +1154,13 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
 
             Debug.Assert(mostDominantMotor != -1);
 
-            float outOfScopeStart, outOfScopeEnd, outOfScopeDuration, outOfScopeAccelerationDuration, outOfScopeMinDuration;
+            float plannedDuration, plannedStartVelocity, plannedEndVelocity, plannedMaxVelocity, plannedMaxAcceleration;
 
-            // Plans a normalised move from 0 to 0 with the shared limits. Only the acceleration
-            // duration and minimum duration outputs are used below, where each motor rescales them
-            // to its own distance.
+            // Plans a normalised move from 0 to 0 with the shared limits. Only the maximum velocity
+            // and maximum acceleration outputs are used below, where each motor rescales them to
+            // its own distance.
             this.planningMotor.Motor.PlanParametric(0, 0, minimumBaselineVelocity, minimumBaselineAcceleration, minimumBaselineJerk, 
-                                    out outOfScopeStart, out outOfScopeEnd, out outOfScopeDuration, out outOfScopeAccelerationDuration, out outOfScopeMinDuration);
+                                    out plannedDuration, out plannedStartVelocity, out plannedEndVelocity, out plannedMaxVelocity, out plannedMaxAcceleration);
 
             // Dispatch the move.
 
@@ -1216,7 +1216,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
 
                 // Each motor rescales the shared durations by its own distance, which keeps the
                 // axes in proportion.
-                m.Motor.MoveAbsolute((int)location[i], 0, 0, (float)(outOfScopeAccelerationDuration * distance / m.MaxVelocity), (float)(outOfScopeMinDuration * distance / m.MaxAcceleration));
+                m.Motor.MoveAbsolute((int)location[i], 0, 0, (float)(plannedMaxVelocity * distance / m.MaxVelocity), (float)(plannedMaxAcceleration * distance / m.MaxAcceleration));
             }
 
             // Releases every motor that was armed with Wait(MotorGoFlag) at once.
@@ -1961,9 +1961,9 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
                 // Blocks of at most MaximumBlendedSequenceLength elements. For example, 7 elements
                 // with a length of 3 run as 0–2, 3–5 and 6.
                 int finishLoop = Math.Min(elementList.Count - 1, index + Configuration.MaximumBlendedSequenceLength - 1);
-                JointLocation start, end;
+                JointLocation unoptimizedEndpoint, optimizedEndpoint;
 
-                Collection<MotionSegment> segments = Planner.PlanSequence(this.CommandedMotorLocation, elementList, index, finishLoop, out start, out end);
+                Collection<MotionSegment> segments = Planner.PlanSequence(this.CommandedMotorLocation, elementList, index, finishLoop, out unoptimizedEndpoint, out optimizedEndpoint);
 
                 if (segments.Count == 0)
                 {
@@ -1987,7 +1987,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
                 // This is optional just like the other one in MoveTo.  Checks for minor Wrap() concerns associated with 
                 // the last element in the sequence.
 
-                if (CircularOptimisation.Posteriori(Configuration, start, end, this.Configuration.AllAxesMask, Motors))
+                if (CircularOptimisation.Posteriori(Configuration, unoptimizedEndpoint, optimizedEndpoint, this.Configuration.AllAxesMask, Motors))
                 {
                     this.Finish();
                 }

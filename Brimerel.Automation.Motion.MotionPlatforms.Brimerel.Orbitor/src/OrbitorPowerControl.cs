@@ -177,7 +177,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
                 // Defaults to speed-limited so any path that skips the status read reports the
                 // restrictive mode.
                 bool speedLimitedMode      = true;
-                float temperature;
+                float motorVoltage;
 
                 try
                 {
@@ -189,7 +189,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
                         out operatorSafetyClear,
                         out speedLimitedMode,
                         out this.currentRelayState,
-                        out temperature);
+                        out motorVoltage);
 
                     // If an emergency or safety is detected we must power off the device.
                     if ((!emergencyClear || !operatorSafetyClear) && this.currentRelayState)

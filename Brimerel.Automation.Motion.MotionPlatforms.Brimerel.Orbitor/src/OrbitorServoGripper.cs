@@ -186,12 +186,12 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
             try
             {
                 bool finished;
-                bool power;
+                bool homed;
                 float distance;
-                ushort faults;
-                // The power and fault outputs are read but never stored. Only the distance, the
-                // finished flag and the temperature update the cached state.
-                Gripper.Status(out finished, out power, out distance, out faults);
+                ushort inputBits;
+                // The homed flag and the input bits are read but never stored. Only the distance,
+                // the finished flag and the temperature update the cached state.
+                Gripper.Status(out finished, out homed, out distance, out inputBits);
                 float moduleTemperature;
                 float supplyvoltage;
                 // not really a module, but is reported alongside the grip status

@@ -108,7 +108,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Null
       /// </summary>
       public override void Activity() 
       {
-         bool tmp_bool = false;
+         bool raiseAsynchError = false;
          lock (PlatformLock) 
          {
             if (AbortFlag) 
@@ -117,9 +117,9 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Null
             }
          }
 
-         // tmp_bool is never set to true, so AsynchError is never reached; Activity only clears a
-         // pending abort under the lock.
-         if (tmp_bool) 
+         // raiseAsynchError is never set to true, so AsynchError is never reached; Activity only
+         // clears a pending abort under the lock.
+         if (raiseAsynchError) 
          {
             AsynchError(new MotionPlatformException("arrgh!"));
          }
@@ -168,17 +168,17 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Null
                   
                // This is the cruise time limit at scaled velocity. The slowest participating axis
                // sets the duration for all axes, so they all finish together.
-               double retainedEstTimeToCompleteMove = distanceToMove / (Configuration.Joints[motorIndex].MaxVelocity * (double)settings.Velocity);
-               if (retainedEstTimeToCompleteMove > estTimeToCompleteMove) {
-                  estTimeToCompleteMove = retainedEstTimeToCompleteMove;
+               double axisEstTimeToCompleteMove = distanceToMove / (Configuration.Joints[motorIndex].MaxVelocity * (double)settings.Velocity);
+               if (axisEstTimeToCompleteMove > estTimeToCompleteMove) {
+                  estTimeToCompleteMove = axisEstTimeToCompleteMove;
                }
 
                // This is the acceleration limit for a symmetric accelerate/decelerate profile, t =
                // sqrt(4d/a). For example, d = 5 and a = 20 gives 1 s. The larger of this and the
                // velocity time is kept.
-               retainedEstTimeToCompleteMove = Math.Sqrt(4 * distanceToMove / (Configuration.Joints[motorIndex].MaxAcceleration * (double)settings.Acceleration));
-               if (retainedEstTimeToCompleteMove > estTimeToCompleteMove) {
-                  estTimeToCompleteMove = retainedEstTimeToCompleteMove;
+               axisEstTimeToCompleteMove = Math.Sqrt(4 * distanceToMove / (Configuration.Joints[motorIndex].MaxAcceleration * (double)settings.Acceleration));
+               if (axisEstTimeToCompleteMove > estTimeToCompleteMove) {
+                  estTimeToCompleteMove = axisEstTimeToCompleteMove;
                }
             }
          }
