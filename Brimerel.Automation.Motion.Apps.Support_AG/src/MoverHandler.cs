@@ -1327,8 +1327,7 @@ namespace Brimerel.Automation.Motion.Apps.Support_AG
 
         public double GetGripperDistance()
         {
-            IGripperState gripperState = Mover.GetGripperState();
-            return gripperState.Distance;
+            return Mover.GetGripperState().Distance;
         }
 
         /// <summary>

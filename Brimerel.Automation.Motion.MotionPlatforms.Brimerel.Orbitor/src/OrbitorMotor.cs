@@ -242,7 +242,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
                     {
 
                         // Move away from the home switch so we don't miss it.
-                        Motor.StopOn((UInt32)(objectDetectionBits | (1U << Config.HomeInput)), (UInt32)objectDetectionBits, true, false);
+                        Motor.StopOn(objectDetectionBits | (1U << Config.HomeInput), objectDetectionBits, true, false);
                         Motor.MoveRelative(-Config.HomeDirection * move_to_prox_sensor,  0, 0.0F, v, n);
                         Platform.Finish();
                         UInt32 stopReason;
@@ -258,7 +258,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
 
                     // The object detection is used to auto halt a home on
                     // motors with a object sensor on them.
-                    Motor.StopOn((UInt32)(objectDetectionBits | (1U << Config.HomeInput)), (UInt32)(objectDetectionBits | (1U << Config.HomeInput)), true, false);
+                    Motor.StopOn(objectDetectionBits | (1U << Config.HomeInput), objectDetectionBits | (1U << Config.HomeInput), true, false);
 
                     // Perform overshoot move.
                     Motor.MoveRelative(Config.HomeDirection * move_to_prox_sensor, 0, 0.0F, v, n);
@@ -272,7 +272,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
                     }
 
                     // Stop on the edge of the home sensor, in the opposite direction this time.
-                    Motor.StopOn((UInt32)(1U << Config.HomeInput), 0, true, false);
+                    Motor.StopOn(1U << Config.HomeInput, 0, true, false);
 
                     // Move onto the home again
                     Motor.MoveRelative(-Config.HomeDirection * move_to_index_pulse, 0, 0.0F, spdh, sphh);
@@ -284,7 +284,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
                 else if (Config.HomeMethod == HomingMethod.HardStop)
                 {
                     // Stop on the hard stop error bit or an object sensor.
-                    Motor.StopOn((UInt32)(objectDetectionBits | 0x40000U), (UInt32)(objectDetectionBits | 0x40000U), true, false);
+                    Motor.StopOn(objectDetectionBits | 0x40000U, objectDetectionBits | 0x40000U, true, false);
 
                     // Hard-stop homing has no back-off or slow leg. The single stop position is
                     // used directly as the edge.
@@ -436,7 +436,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
             // Use the magnitude of the CPR to ensure settings based on it are correct.
             // The sign of the CPR is based on the direction of homing and does not constitute the actual
             // direction of the encoder counts.
-            double scale = Math.Abs(Config.CountsPerRevolution / (double)Config.EngineeringUnitsPerTurn);
+            double scale = Math.Abs(Config.CountsPerRevolution / Config.EngineeringUnitsPerTurn);
 
             // Compute settings based on config.
             MaxVelocity = (float)(joint.MaxVelocity * scale);

@@ -94,7 +94,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
     [Category("Advanced Motion")]
     [Description("This sets the maximum length of a blended motion sequence.")]
     [ExpertSetting]
-    [DefaultValue((int)8)]
+    [DefaultValue(8)]
     public int MaximumBlendedSequenceLength
     {
       get { return maximumBlendedSequenceLength; }

@@ -168,7 +168,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Null
                   
                // This is the cruise time limit at scaled velocity. The slowest participating axis
                // sets the duration for all axes, so they all finish together.
-               double axisEstTimeToCompleteMove = distanceToMove / (Configuration.Joints[motorIndex].MaxVelocity * (double)settings.Velocity);
+               double axisEstTimeToCompleteMove = distanceToMove / (Configuration.Joints[motorIndex].MaxVelocity * settings.Velocity);
                if (axisEstTimeToCompleteMove > estTimeToCompleteMove) {
                   estTimeToCompleteMove = axisEstTimeToCompleteMove;
                }
@@ -176,7 +176,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Null
                // This is the acceleration limit for a symmetric accelerate/decelerate profile, t =
                // sqrt(4d/a). For example, d = 5 and a = 20 gives 1 s. The larger of this and the
                // velocity time is kept.
-               axisEstTimeToCompleteMove = Math.Sqrt(4 * distanceToMove / (Configuration.Joints[motorIndex].MaxAcceleration * (double)settings.Acceleration));
+               axisEstTimeToCompleteMove = Math.Sqrt(4 * distanceToMove / (Configuration.Joints[motorIndex].MaxAcceleration * settings.Acceleration));
                if (axisEstTimeToCompleteMove > estTimeToCompleteMove) {
                   estTimeToCompleteMove = axisEstTimeToCompleteMove;
                }
@@ -228,8 +228,8 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Null
                      NullMotor nullMotor = Motors[motorIndex] as NullMotor;
                      // This is linear interpolation: at step k of n, position = target*k/n +
                      // start*(1-k/n). The final step lands exactly on the target.
-                     double position = ((AxisLocation) location)[motorIndex] * amountToMove
-                        + ((AxisLocation) actualMotorLocation)[motorIndex] * (1 - amountToMove);
+                     double position = location[motorIndex] * amountToMove
+                        + actualMotorLocation[motorIndex] * (1 - amountToMove);
                      nullMotor.ActualPosition = position;
                      nullMotor.CommandedPosition = position;
                   }
