@@ -101,7 +101,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
 
         	// Create our Power Control device.
         	this.moverLink = new ThermotorLink(transport);
-        	this.moverLink.Address = 32;
+        	this.moverLink.Address = ThermotorLink.DefaultModuleAddress;
 
         	try
         	{

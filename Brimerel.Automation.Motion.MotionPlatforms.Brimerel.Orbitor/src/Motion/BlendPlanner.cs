@@ -593,7 +593,7 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor.Motion
 					m.Motor.CompletionReset();
 					int syncCounter = 0;
 					// Places a sync wait at the head of each motor's queue before its segments.
-					m.Motor.Wait(0x01000000u, 0x01000000u);
+					m.Motor.Wait(OrbitorMotionPlatform.MotorGoFlag, OrbitorMotionPlatform.MotorGoFlag);
 					syncCounter++;
 
 					foreach (MotionSegment s in p)

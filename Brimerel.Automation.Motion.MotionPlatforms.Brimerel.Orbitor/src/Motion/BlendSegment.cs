@@ -156,11 +156,11 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor.Motion
                         double maxAccel = Math.Abs(m.MaxAcceleration * MaxAcceleration);
                         double accel = ThermotorMath.ComputeBlendAccel(Start[i], StartVelocity[i], End[i], EndVelocity[i], Duration) / maxAccel;
                         // Allow some over-drive.
-                        if (accel * accelScale > 1.1)
+                        if (accel * accelScale > BlendPlanner.BLEND_OVERACCEL_FACTOR)
                         {
                             // Up to 10% above the scaled acceleration limit is accepted. Above
                             // that, the scale is set so that the worst axis lands exactly at 1.1.
-                            accelScale = 1.1 / accel;
+                            accelScale = BlendPlanner.BLEND_OVERACCEL_FACTOR / accel;
                         }
                     }
                 }
