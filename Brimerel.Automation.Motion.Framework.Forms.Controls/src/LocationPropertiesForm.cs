@@ -12,8 +12,8 @@ namespace Brimerel.Automation.Motion.Framework.Forms.Controls
 {
     /// <summary>
     /// Edits a location item through a deep clone bound to the controls. OK copies the clone's
-    /// name, comment, interpolation flag and never-offset flag back to the original. The joint or Cartesian value
-    /// editor works on the original's Location and commits only when OK is pressed.
+    /// name, comment, interpolation flag and never-offset flag back to the original. The joint or
+    /// Cartesian value editor works on the original's Location and commits only when OK is pressed.
     /// </summary>
     public class LocationPropertiesForm : Form, IEditItemData
     {
