@@ -29,7 +29,8 @@ namespace Brimerel.Tests
         private bool shutDown;
 
         /// <param name="calibration">Mover.cal to write; "" removes it, null keeps the example's.</param>
-        public OrbitorArm(string platformTypeName = "OrbitorMotionPlatform", string calibration = null)
+        /// <param name="gripper">A Gripper element to put in place of the example's, or null.</param>
+        public OrbitorArm(string platformTypeName = "OrbitorMotionPlatform", string calibration = null, string gripper = null)
         {
             Directory.CreateDirectory(Folder);
             foreach (string file in Directory.GetFiles(Path.Combine(TestTree.Root, "example", "Movers", "OrbitorArm")))
@@ -40,6 +41,10 @@ namespace Brimerel.Tests
             XDocument cfg = XDocument.Load(config);
             cfg.Root.Element("SerialPort").Value = Path.Combine(Folder, "port");
             cfg.Root.Element("PlatformTypeName").Value = platformTypeName;
+            if (gripper != null)
+            {
+                cfg.Root.Element("Gripper").ReplaceWith(XElement.Parse(gripper));
+            }
             cfg.Save(config);
             if (calibration == "")
             {
@@ -199,6 +204,24 @@ namespace Brimerel.Tests
                 Assert.Equal(50, arm.Mover.GetGripperState().Distance);
                 arm.Run(arm.Commands.GripClose());
                 Assert.False(arm.Mover.GetGripperState().ObjectInGripper(arm.Mover.GetGripperSettings()));
+            }
+        }
+
+        [Fact]
+        public void IOGripperReportsThePlateItsSensorSees()
+        {
+            const string gripper = "<Gripper xmlns:xsi='http://www.w3.org/2001/XMLSchema-instance' xsi:type='OrbitorIOGripperConfiguration'>"
+                + "<GripperType>Air</GripperType><DefaultGripperSettings><Force>0.5</Force><OpenDistance>100</OpenDistance>"
+                + "<ObjectDetectionWidth>0.25</ObjectDetectionWidth></DefaultGripperSettings><Address>17</Address>"
+                + "<GripperActuatorOutput>0</GripperActuatorOutput><GripperActuateDelay>100</GripperActuateDelay>"
+                + "<ObjectSensorInput>1</ObjectSensorInput></Gripper>";
+            using (var arm = new OrbitorArm(gripper: gripper))
+            {
+                arm.Run(arm.Commands.SetPowerState(true));
+
+                arm.Run(arm.Commands.GripOpen());
+                arm.Run(arm.Commands.GripClose());
+                Assert.True(arm.Mover.GetGripperState().ObjectInGripper(arm.Mover.GetGripperSettings()));
             }
         }
 

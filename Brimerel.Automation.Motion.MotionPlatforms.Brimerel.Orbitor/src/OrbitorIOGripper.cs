@@ -76,8 +76,8 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
         /// <returns>True if object is present (based on the Distance property)</returns>
         public override bool ObjectInGripper(GripperSettings settings)
         {
-            // Distance here is the synthetic value set in PollStatus: 1.0 while opening, 0 when an
-            // object is sensed, and 0.5 otherwise.
+            // Distance here is the synthetic value set in PollStatus: 1.0 while opening, 0.5 when
+            // an object is sensed, and 0 otherwise.
             return (CommandState == GripCommandState.Closed && Distance >= settings.ObjectDetectionWidth);
         }
 
@@ -210,13 +210,13 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
                 }
                 else if (objectPresent)
                 {
-                    // When an object is sensed, Distance is set to 0 and the empty case is set to
-                    // 0.5. Detection still depends on the comparison with ObjectDetectionWidth.
-                    Distance = 0;
+                    // When an object is sensed, Distance is set to 0.5 and the empty case is set to
+                    // 0. Detection still depends on the comparison with ObjectDetectionWidth.
+                    Distance = 0.5;
                 }
                 else
                 {
-                    Distance = 0.5;
+                    Distance = 0;
                 }
             }
             catch (Devices.Common.TransportLayerException tex)
