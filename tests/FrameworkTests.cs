@@ -108,7 +108,7 @@ namespace Brimerel.Tests
         [Fact]
         public void DatabaseLoadsEditsSavesAndLoadsBack()
         {
-            WriteLoc("Arm", "<locFile version=\"2.2\" enabled=\"1\" comment=\"deck\"><locations>" +
+            WriteLoc("Arm", "<locFile version=\"2.2\" enabled=\"1\" comment=\"deck \u00b5l\"><locations>" +
                 "<location name=\"p1\" space=\"c\" data=\"10 20 30 0 0 0 1 0\"/>" +
                 "<location name=\"j1\" space=\"j\" data=\"1 2 3 4\"/></locations>" +
                 "<speeds><speed name=\"slow\" velocity=\"0.2\" acceleration=\"0.3\" jerk=\"1\"/></speeds></locFile>");
@@ -145,7 +145,7 @@ namespace Brimerel.Tests
             Assert.Equal(7, Joints(back, "Gear:t1")[0]);
             Assert.True(((LocationItem)back.GetItem("Gear:m1", ItemType.Location)).Location.OffsetInvariant);
             Assert.Equal(0.3, ((SettingsItem)back.GetItem("Arm:slow", ItemType.Speed)).Settings.Acceleration);
-            Assert.Equal("deck", back.GetSectionInfoList().Single(i => i.Name == "Arm").Comment);
+            Assert.Equal("deck \u00b5l", back.GetSectionInfoList().Single(i => i.Name == "Arm").Comment);
             Assert.True(back.GetSectionInfo("Gear").Enabled);
         }
 

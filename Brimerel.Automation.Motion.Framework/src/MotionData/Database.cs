@@ -625,8 +625,9 @@ namespace Brimerel.Automation.Motion.Framework.MotionData
                     XmlDocument xmlDoc = new XmlDocument(); /* Create a new XmlDocument */
                     xmlDoc.XmlResolver = null; /* Disable the XML resolver so that external entities are not resolved */
 
-                    // Files are read as ASCII whatever encoding their XML declaration states.
-                    using (StreamReader reader = new StreamReader(fileName, Encoding.ASCII))
+                    // Files are read as UTF-8, the encoding Save writes, whatever encoding their XML
+                    // declaration states; plain ASCII files read the same.
+                    using (StreamReader reader = new StreamReader(fileName, Encoding.UTF8))
                     {
                         xmlDoc.Load(reader);
                     }
