@@ -223,7 +223,8 @@ namespace Brimerel.Tests
             Assert.Throws<CommandException>(() => handler.ComputeActualDestination("Stk:source"));
         }
 
-        // Mover, error and gripper state text round trips; the error comes back typed.
+        // Mover, error and gripper state text round trips in one text, the gripper's after the
+        // error's XML; the error comes back typed.
         [Fact]
         public void StatesSurviveTheirTextForm()
         {
@@ -241,16 +242,16 @@ namespace Brimerel.Tests
             GripperState gripper = new GripperState { CommandState = GripCommandState.AtDistance, Distance = 12.5, Temperature = 40 };
             StringWriter text = new StringWriter();
             state.Serialize(text);
-            gripper.Serialize(text);
             error.Serialize(text);
+            gripper.Serialize(text);
 
             StringReader reader = new StringReader(text.ToString());
             MoverState state2 = new MoverState();
             state2.Deserialize(reader);
-            GripperState gripper2 = new GripperState();
-            gripper2.Deserialize(reader);
             MoverErrorState error2 = new MoverErrorState();
             error2.Deserialize(reader);
+            GripperState gripper2 = new GripperState();
+            gripper2.Deserialize(reader);
 
             Assert.Equal(-2, state2.ActualPosition[7]);
             Assert.Equal(3, state2.CommandedPosition[1]);

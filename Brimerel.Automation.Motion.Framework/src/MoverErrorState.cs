@@ -165,8 +165,15 @@ namespace Brimerel.Automation.Motion.Framework
             errorException = null;
             errorExceptionCarrier = null;
             if (tokens.Length == 6) {
-                 // Reads the XML from the same reader, directly after the header line.
-                 errorExceptionCarrier = (ExceptionCarrier) exceptionCarrierSerializer.Deserialize(reader); 
+                 // Reads the XML lines after the header up to the root's closing tag, so that what
+                 // the reader holds after the XML is left for the next reader.
+                 StringBuilder xml = new StringBuilder();
+                 string xmlLine;
+                 do {
+                     xmlLine = reader.ReadLine();
+                     xml.AppendLine(xmlLine);
+                 } while (xmlLine != null && xmlLine != "</ExceptionCarrier>");
+                 errorExceptionCarrier = (ExceptionCarrier) exceptionCarrierSerializer.Deserialize(new StringReader(xml.ToString())); 
             }
 
         }
