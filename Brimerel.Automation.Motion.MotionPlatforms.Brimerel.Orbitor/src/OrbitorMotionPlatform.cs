@@ -1156,9 +1156,10 @@ namespace Brimerel.Automation.Motion.MotionPlatforms.Brimerel.Orbitor
 
             float plannedDuration, plannedStartVelocity, plannedEndVelocity, plannedMaxVelocity, plannedMaxAcceleration;
 
-            // Plans a normalised move from 0 to 0 with the shared limits. Only the maximum velocity
-            // and maximum acceleration outputs are used below, where each motor rescales them to
-            // its own distance.
+            // Plans a normalised move over the unit path with the shared limits, starting and ending
+            // at rest: the first two arguments are its start and end velocities. Only the maximum
+            // velocity and maximum acceleration outputs are used below, where each motor rescales
+            // them to its own distance.
             this.planningMotor.Motor.PlanParametric(0, 0, minimumBaselineVelocity, minimumBaselineAcceleration, minimumBaselineJerk, 
                                     out plannedDuration, out plannedStartVelocity, out plannedEndVelocity, out plannedMaxVelocity, out plannedMaxAcceleration);
 

@@ -71,7 +71,7 @@ namespace Brimerel.Automation.Motion.Framework.MotionPlatforms
         public bool ObjectInGripper(GripperSettings settings)
         {
             // Closing on an object stops the jaws at or beyond the detection width, while closing
-            // on nothing ends narrower. A null settings throws.
+            // on nothing ends narrower.
             return (this.CommandState == GripCommandState.Closed && this.Distance >= settings.ObjectDetectionWidth);
         }
 
@@ -81,7 +81,7 @@ namespace Brimerel.Automation.Motion.Framework.MotionPlatforms
         /// <param name="writer">The writer.</param>
         public void Serialize(TextWriter writer)
         {
-            // One-line format read back by Deserialize, for example "{ Close 12.5 40 }". Numbers
+            // One-line format read back by Deserialize, for example "{ Closed 12.5 40 }". Numbers
             // use invariant culture.
             StringBuilder sb = new StringBuilder();
             sb.Append("{ ");
